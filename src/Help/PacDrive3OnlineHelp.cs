@@ -1,0 +1,87 @@
+namespace Evberen.XO.Utility.Help
+{
+    using System.Configuration;
+    using System.IO;
+    using System.Threading;
+    using Microsoft.Win32;
+
+    /// <summary>
+    /// Resolves the path of the help file. An app setting takes priority over the registry install.
+    /// </summary>
+    public static class PacDrive3OnlineHelp
+    {
+        public static string Url
+        {
+            get
+            {
+                // This path is relative to the application startup directory.
+                string path = ConfigurationManager.AppSettings["OnlineHelpNeutralLanguageRelativePath"];
+                if (path != null)
+                {
+                    string neutralLanguageFilePath = Path.Combine(System.Windows.Forms.Application.StartupPath, path);
+                    // Builds a language-specific variant next to the neutral file. For example,
+                    // "Help\Main.chm" with German UI becomes "Help\Main.de.chm". If that file is
+                    // missing, the neutral file is used.
+                    string neutralLanguageDifferenceFileName = Path.GetFileNameWithoutExtension(neutralLanguageFilePath)
+                        + "."
+                        + Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName
+                        + Path.GetExtension(neutralLanguageFilePath);
+                    string helpFilePath = Path.Combine(Path.GetDirectoryName(neutralLanguageFilePath), neutralLanguageDifferenceFileName);
+                    if (File.Exists(helpFilePath))
+                    {
+                        return helpFilePath;
+                    }
+                    else
+                    {
+                        return neutralLanguageFilePath;
+                    }
+                }
+
+                // Prepare search in registry
+                RegistryKey installAspect = Registry.LocalMachine.OpenSubKey("Software\\JaldeMex\\PacDrive3 OnlineHelp");
+                if (installAspect == null)
+                {
+                    return null;
+                }
+
+                string installDirPath = installAspect.GetValue("InstallDir") as string;
+                if (installDirPath == null)
+                {
+                    return null;
+                }
+
+                string version = ConfigurationManager.AppSettings["OnlineHelpVersion"];
+                if (version == null)
+                {
+                    return null;
+                }
+
+                RegistryKey versionAspect = installAspect.OpenSubKey(version);
+                if (versionAspect == null)
+                {
+                    return null;
+                }
+
+                string entryChmAspect = ConfigurationManager.AppSettings["EntryCHM"];
+                if (entryChmAspect == null)
+                {
+                    return null;
+                }
+
+                string entryChmPath = versionAspect.GetValue(entryChmAspect) as string;
+                if (entryChmPath == null)
+                {
+                    return null;
+                }
+
+                string languageCode = Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName;
+                // The result has the form <InstallDir>\<version>\<two-letter language>\<entry
+                // file>. It is not checked for existence.
+                string onlineHelpFilePath = Path.Combine(installDirPath, version);
+                onlineHelpFilePath = Path.Combine(onlineHelpFilePath, languageCode);
+                onlineHelpFilePath = Path.Combine(onlineHelpFilePath, entryChmPath);
+                return onlineHelpFilePath;
+            }
+        }
+    }
+}

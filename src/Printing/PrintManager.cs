@@ -1,0 +1,504 @@
+#region Using
+
+using System;
+using System.Collections;
+using System.Diagnostics;
+using System.IO;
+using System.Reflection;
+using System.Resources;
+using System.Windows.Forms;
+
+using Evberen.XO.Utility.Printing;
+
+#endregion Using
+
+namespace Evberen.XO.Utility.Printing
+{
+    /// <summary>
+    /// Singleton that collects registered print pages, merges them into an HTML template and opens
+    /// the result in the default browser. Pages and header pages are kept in two separate lists,
+    /// each ordered by PrintRank.
+    /// </summary>
+    public class PrintManager
+    {
+        #region fields
+
+        private static PrintManager instance = null;
+        protected static object syncRoot = new object();
+
+        private string printOutputDirectory = null;
+
+        #endregion fields
+
+        #region construtor
+
+        public static PrintManager Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    lock (syncRoot)
+                    {
+                        if (instance == null)
+                        {
+                            instance = new PrintManager();
+                        }
+                        // Init runs on every access that finds the instance null, which in
+                        // practice is the first one, so the entry assembly name is read once. It
+                        // must run after construction because the protected constructor does
+                        // nothing.
+                        instance.Init();
+                    }
+                }
+                return instance;
+            }
+        }
+
+        /// <summary>
+        /// Header pages are never printed by Print; they are only handed to the print dialog.
+        /// </summary>
+        private ArrayList headerpages = new ArrayList();
+        /// <summary>
+        /// Together with ExternalPrintPath this names a folder below the startup directory from
+        /// which the HTML template and images are copied.
+        /// </summary>
+        private string externalResourcePath = "ExternalResource";
+        private string externalPrintPath = "Print";
+
+        protected ArrayList pages = new ArrayList();
+        protected string stdfilename = "";
+        private string applicationTitle = "";
+
+        protected PrintManager()
+        { }
+
+        #endregion construtor
+
+        #region methodes
+
+        private void Init()
+        {
+            // GetEntryAssembly is null when called from unmanaged hosts, so this assumes a normal
+            // executable entry point.
+            string t = Assembly.GetEntryAssembly().GetName().Name;
+            stdfilename = t;
+            applicationTitle = t;
+        }
+
+        /// <summary>
+        /// Fallback used when no external template folder could be copied: writes the embedded
+        /// index.html under the given file name and the images and stylesheet into an "images"
+        /// subfolder.
+        /// </summary>
+        private void CopyResources(string dest, string mainfile)
+        {
+            WriteResource("Evberen.XO.Utility.Printing.resources.index.html", dest, mainfile);
+            WriteResource("Evberen.XO.Utility.Printing.resources.images.blind.gif", dest + "\\images", "blind.gif");
+            WriteResource("Evberen.XO.Utility.Printing.resources.images.format.css", dest + "\\images", "format.css");
+            WriteResource("Evberen.XO.Utility.Printing.resources.images.gray_square.gif", dest + "\\images", "gray_square.gif");
+            WriteResource("Evberen.XO.Utility.Printing.resources.images.Kasten_OL.jpg", dest + "\\images", "Kasten_OL.jpg");
+            WriteResource("Evberen.XO.Utility.Printing.resources.images.logo_ol.gif", dest + "\\images", "logo_ol.gif");
+            WriteResource("Evberen.XO.Utility.Printing.resources.images.Quadrat_rot.jpg", dest + "\\images", "Quadrat_rot.jpg");
+        }
+
+        /// <summary>
+        /// Copies one embedded resource byte by byte into path\filename. Returns false if the
+        /// resource is missing or any step throws.
+        /// </summary>
+        private bool WriteResource(string name, string path, string filename)
+        {
+            try
+            {
+                Stream ist = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(name);
+                if (ist == null)
+                {
+                    return false;
+                }
+
+                Directory.CreateDirectory(path);
+                // FileMode.CreateNew throws when the file already exists, so an existing file is
+                // never overwritten and the method returns false. On a throw here or in the copy
+                // loop, the streams opened before it stay open.
+                BinaryWriter ostr = new BinaryWriter(new FileStream(path + "\\" + filename, FileMode.CreateNew));
+                int x;
+                while ((x = ist.ReadByte()) != -1)
+                {
+                    ostr.Write((byte)x);
+                }
+
+                ostr.Close();
+                ist.Close();
+
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public string ApplicationTitle
+        {
+            get { return applicationTitle; }
+            set
+            {
+                applicationTitle = value;
+                // The title is inserted into the HTML page, so the trademark sign is stored as its
+                // HTML entity. This only applies when set through this property; Init writes the
+                // field directly.
+                applicationTitle = applicationTitle.Replace("™", "&trade;");
+            }
+        }
+
+        public string ExternalResourcePath
+        {
+            get { return externalResourcePath; }
+            set { externalResourcePath = value; }
+        }
+
+        public string ExternalPrintPath
+        {
+            get { return externalPrintPath; }
+            set { externalPrintPath = value; }
+        }
+
+        /// <summary>
+        /// Directory in which the output is to be generated!!
+        /// </summary>
+        public string PrintOutputDirectory
+        {
+            get {
+                // Default output directory is %TEMP%\EVBEREN\<executable name>, computed once and
+                // cached until set explicitly.
+                if (printOutputDirectory == null)
+                {
+                    string tmpPath = Path.Combine(Path.GetTempPath(), "EVBEREN");
+                    tmpPath = Path.Combine(tmpPath, Path.GetFileNameWithoutExtension(Application.ExecutablePath));
+                    printOutputDirectory = tmpPath;
+
+                }
+                return printOutputDirectory;
+            }
+            set { printOutputDirectory = value; }
+        }
+
+        /// <summary>
+        /// sort in depending on the page rank
+        /// </summary>
+        /// <param name="page"></param>
+        public bool Register(IPrintPage page)
+        {
+            try
+            {
+                if (!page.IsHeaderPage)
+                {
+                    int i = 0;
+                    for (; i < pages.Count; ++i)
+                    {
+                        if (((IPrintPage)pages[i]).PrintRank >= page.PrintRank)
+                        {
+                            break;
+                        }
+                    }
+                    pages.Insert(i, page);
+                }
+                else
+                {
+                    int i = 0;
+                    for (; i < headerpages.Count; ++i)
+                    {
+                        if (((IPrintPage)headerpages[i]).PrintRank >= page.PrintRank)
+                        {
+                            break;
+                        }
+                    }
+                    headerpages.Insert(i, page);
+                }
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// removes a page from the list of pages, which is printed 
+        /// </summary>
+        /// <param name="page"></param>
+        public bool UnRegister(IPrintPage page)
+        {
+            // Only removes from the normal page list; a header page stays registered. Removing a
+            // page that is not in the list is not an error.
+            try
+            {
+                pages.Remove(page);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// return all pages, which can be printed
+        /// </summary>
+        /// <returns></returns>
+        public ArrayList GetPrintablePages()
+        {
+            // Returns the live internal list, so changes by the caller change what is registered.
+            return pages;
+        }
+
+        /// <summary>
+        /// Shows the standard print dialog for printing documentation
+        /// </summary>
+        /// <param name="owner"></param>
+        public DialogResult ShowPrintDialog(IWin32Window owner, IFrmPrintDialog printDialog, string comboBoxHeaderText)
+        {
+            return ShowPrintDialog(owner, printDialog, pages, comboBoxHeaderText);
+        }
+
+        /// <summary>
+        /// start printing
+        /// </summary>
+        /// <param name="pages">Arraylist with all pages which should be printed - sorted</param>
+        public void Print(ArrayList pages)
+        {
+            // Each run gets its own folder named <stdfilename>-yyyy-MM-dd_HH-mm-ss, for example
+            // App-2024-03-07_14-05-09. Two runs in the same second share one folder.
+            DateTime tomorrow = System.DateTime.Now;
+            string s = Path.Combine(PrintOutputDirectory,
+                stdfilename + "-" +
+                tomorrow.Year.ToString("0000") + "-" +
+                tomorrow.Month.ToString("00") + "-" +
+                tomorrow.Day.ToString("00") + "_" +
+                tomorrow.Hour.ToString("00") + "-" +
+                tomorrow.Minute.ToString("00") + "-" +
+                tomorrow.Second.ToString("00"));
+
+            if (!Directory.Exists(PrintOutputDirectory))
+            {
+                Directory.CreateDirectory(PrintOutputDirectory);
+            }
+
+            Print(pages, s);
+        }
+
+        /// <summary>
+        /// start printing
+        /// </summary>
+        /// <param name="pages">Arraylist with all pages which should be printed - sorted</param>
+        public void Print(ArrayList pages, string destinationPath)
+        {
+            string tmpP = Application.StartupPath + "\\" + ExternalResourcePath + "\\" + ExternalPrintPath;
+            if (!Directory.Exists(tmpP))
+            {
+                // If the template folder is not next to the executable, look two levels up as
+                // well, which fits running from a build output folder inside a project tree.
+                tmpP = Application.StartupPath + "\\..\\..\\" + ExternalResourcePath + "\\" + ExternalPrintPath;
+            }
+
+            string s = "index.html";
+
+            // Uses the embedded resources only if the external folder could not be copied, for
+            // example because it does not exist.
+            if (!CopyDirectory(tmpP, destinationPath))
+            {
+                CopyResources(destinationPath, s);
+            }
+
+            string html = "";
+            html = LoadHTMLFromFile(destinationPath + "\\" + s);
+            html = PrepareHTMLDocument(pages, html, destinationPath);
+            SaveHTMLToFile(destinationPath + "\\" + s, html);
+            StartBrowser(destinationPath + "\\" + s);
+        }
+
+        /// <summary>
+        /// Fills the dialog with all pages, the preselected pages and the header pages, and prints
+        /// the dialog's chosen pages on OK. Returns Retry, without showing anything, when the
+        /// dialog is not a Form.
+        /// </summary>
+        public DialogResult ShowPrintDialog(IWin32Window owner, IFrmPrintDialog printDialog, ArrayList toselectpages, string checkBoxHeaderText)
+        {
+            // This always passes the full registered list, and the pages to preselect go in
+            // separately.
+            printDialog.Pages = pages;
+            printDialog.ToSelectPages = toselectpages;
+            printDialog.HeaderPages = headerpages;
+            printDialog.CheckBoxHeaderText = checkBoxHeaderText;
+            if (!(printDialog is Form)) return DialogResult.Retry;
+            DialogResult ret = ((Form)printDialog).ShowDialog(owner);
+            switch (ret)
+            {
+                case DialogResult.OK:
+                    Print(printDialog.ToPrintPages);
+                    break;
+                case DialogResult.Cancel:
+                    break;
+            }
+            return ret;
+        }
+
+        /// <summary>
+        /// Recursive copy that overwrites existing files and clears the read-only flag on the
+        /// copies, so a later rewrite of index.html works even when the source files were
+        /// read-only. Returns false on any error, including a missing source folder or an empty
+        /// path, which reaches the index check first.
+        /// </summary>
+        public bool CopyDirectory(string src, string dst)
+        {
+            try
+            {
+                if (dst[dst.Length - 1] != Path.DirectorySeparatorChar)
+                {
+                    dst = dst + Path.DirectorySeparatorChar;
+                }
+                if (src[src.Length - 1] != Path.DirectorySeparatorChar)
+                {
+                    src = src + Path.DirectorySeparatorChar;
+                }
+                if (!Directory.Exists(dst))
+                {
+                    Directory.CreateDirectory(dst);
+                }
+
+                string[] fileArray = Directory.GetDirectories(src);
+                foreach (string file in fileArray)
+                {
+                    CopyDirectory(file, dst + Path.GetFileName(file));
+                }
+
+                fileArray = Directory.GetFiles(src);
+                foreach (string file in fileArray)
+                {
+                    string x = dst + Path.GetFileName(file);
+                    File.Copy(file, x, true);
+                    // Clears read-only so later copies into the same target and SaveHTMLToFile can
+                    // write to the file.
+                    File.SetAttributes(x, File.GetAttributes(x) & ~FileAttributes.ReadOnly);
+                }
+
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        protected string PrepareHTMLDocument(ArrayList pages, string html)
+        {
+            return PrepareHTMLDocument(pages, html, "");
+        }
+
+        /// <summary>
+        /// Replaces the template placeholders and builds the body from each page's own HTML. Pages
+        /// whose PreparePrint returns false are skipped. tempPath tells pages where they may write
+        /// extra files such as images.
+        /// </summary>
+        protected string PrepareHTMLDocument(ArrayList pages, string html, string tempPath)
+        {
+            html = html.Replace("##placeholder#documenttitle##", ApplicationTitle);
+            html = html.Replace("##placeholder#documenttitle##", ApplicationTitle);
+            // The navigation placeholder is always emptied.
+            html = html.Replace("##placeholder#navigation##", "");
+            string s = "";
+
+            IPrintPage page;
+            PrintInfo pi;
+            foreach (object o in pages)
+            {
+                page = (IPrintPage)o;
+                pi = new PrintInfo();
+                pi.ApplicationTitle = ApplicationTitle;
+                pi.TempPath = tempPath;
+                if (page.PreparePrint(pi))
+                {
+                    s += GetHeadLine(pi.Title);
+                    s += GetTextInhaltPre();
+
+                    s += pi.HTML;
+
+                    s += GetTextInhalPost();
+                }
+            }
+            // Body text is built by repeated string concatenation, so the cost grows with the
+            // number and size of pages.
+            html = html.Replace("##placeholder#body##", s);
+            return html;
+        }
+
+        private string GetTextInhalPost()
+        {
+            string s = "";
+            s += "</td></tr></table><br><br>\r\n";
+            return s;
+        }
+
+        private string GetTextInhaltPre()
+        {
+            string s = "";
+            s += "<table border=\"0\" class=\"Inhalt\" cellpadding=\"0\" cellspacing=\"0%\" width=\"452\">\r\n";
+            s += "<tr><td class=\"TextInhalt\" style=\"background-color: ffffff;\">\r\n";
+
+            return s;
+        }
+
+        private string GetHeadLine(string text)
+        {
+            string s = "";
+            s += "<table border=\"0\" class=\"Inhalt\" cellpadding=\"0\" cellspacing=\"0%\" width=\"467\">\r\n";
+            s += "<tr><td colspan=\"2\">&nbsp;</td></tr>\r\n";
+            s += "<tr valign=\"top\">\r\n";
+            s += "<td class=\"UeberschriftLinks\" style=\"color: #006eae\">\r\n";
+            s += "</td>\r\n";
+            s += "<td class=\"Ueberschrift\" style=\"color: #006eae\" align=\"left\" width=\"100%\">\r\n";
+            s += text + "\r\n";
+            s += "</td>\r\n";
+            s += "</tr>\r\n";
+            s += "</table>\r\n";
+
+            return s;
+        }
+
+        protected string LoadHTMLFromFile(string filename)
+        {
+            // Template files are read and written as ISO-8859-1. Characters outside that set are
+            // lost when saving, so non-Latin-1 text from pages must already be HTML entities.
+            TextReader tr = new StreamReader(filename, System.Text.Encoding.GetEncoding("ISO-8859-1"));
+            string html = tr.ReadToEnd();
+            tr.Close();
+            return html;
+        }
+
+        protected void SaveHTMLToFile(string filename, string html)
+        {
+            TextWriter tw = new StreamWriter(filename, false, System.Text.Encoding.GetEncoding("ISO-8859-1"));
+            tw.Write(html);
+            tw.Close();
+        }
+
+        /// <summary>
+        /// Opens the file with its associated program, normally the browser. Failures are
+        /// swallowed, so the caller gets no sign that nothing opened.
+        /// </summary>
+        protected void StartBrowser(string filename)
+        {
+            try
+            {
+                ProcessStartInfo p = new ProcessStartInfo();
+                p.FileName = filename;
+                Process.Start(p);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        #endregion methodes
+    }
+}
