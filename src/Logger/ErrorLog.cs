@@ -371,6 +371,8 @@ namespace Evberen.XO.Utility.Logger
             {
                 spool += "\n" + objException.Message + "\n" + objException.StackTrace;
             }
+
+            Debug.WriteLine(spool);
         }
 
         /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Xml;
 using Evberen.XO.Utility.Files.Xml;
-using Evberen.XO.Utility.Defines.Hardware;
+using static Evberen.XO.Utility.Defines.Hardware;
 using System.IO;
 
 namespace Evberen.XO.Utility.Settings

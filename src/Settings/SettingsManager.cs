@@ -60,7 +60,7 @@ namespace Evberen.XO.Utility.Settings
                         // them through SetPath.
                         allUsersRegistryInstance = new RegistrySettings(
                             EvberenPreferences.GetEvberenRegistryPath(applicationName, version),
-                            Registry.LocalMachine);
+                            Microsoft.Win32.Registry.LocalMachine);
                     }
 
                     return allUsersRegistryInstance;
@@ -128,7 +128,7 @@ namespace Evberen.XO.Utility.Settings
                     {
                         userRegistryInstance = new RegistrySettings(
                             EvberenPreferences.GetEvberenRegistryPath(applicationName, version),
-                            Registry.CurrentUser);
+                            Microsoft.Win32.Registry.CurrentUser);
                     }
 
                     return userRegistryInstance;

@@ -1,0 +1,9 @@
+namespace Evberen.XO.Utility.Settings
+{
+    /// <summary>
+    /// The design mode flag of the application.
+    /// </summary>
+    public enum DesignMode
+    {
+    }
+}
