@@ -434,11 +434,11 @@ namespace Evberen.XO.Utility.Files.Ini {
 			int bufferSize = 256;
 			byte[] buffer = null;
 			totalSize = bufferSize;
-			// Same growth rule as GetSectionNames, starting at 256; a missing key returns the
-			// empty default, so totalSize is 0 and the result is "".
-			size = bufferSize + 2;
+			// Grows like GetSectionNames, starting at 256, but a cut value is reported as nSize - 1;
+			// a missing key returns the empty default, so totalSize is 0 and the result is "".
+			size = bufferSize + 1;
 			// grow the buffer while the returned value fills it completely
-			while ((totalSize != 0) && (totalSize == size - 2))
+			while ((totalSize != 0) && (totalSize == size - 1))
 			{
 
 				buffer = new byte[bufferSize];

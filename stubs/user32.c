@@ -1,0 +1,223 @@
+/*
+ * Stand-in for the window messaging and clipboard functions of Windows' user32.dll, for running
+ * the library under Mono, whose own user32 mapping lacks them. Mapped by
+ * Evberen.XO.Utility.dll.config. The windows here are Mono's Windows Forms windows, so each call
+ * works through Mono's window layer (System.Windows.Forms.XplatUI and Hwnd) from inside the
+ * process, by the embedding API that the mono binary exports.
+ */
+#include <stdint.h>
+#include <string.h>
+#include <strings.h>
+#include <stdlib.h>
+#include <pthread.h>
+#include <mono/metadata/appdomain.h>
+#include <mono/metadata/assembly.h>
+#include <mono/metadata/class.h>
+#include <mono/metadata/image.h>
+#include <mono/metadata/object.h>
+#include <mono/metadata/threads.h>
+
+#define HWND_BROADCAST ((intptr_t)0xffff)
+#define FIRST_REGISTERED_MESSAGE 0xC000
+
+static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
+
+static MonoClass *forms_class(const char *name)
+{
+    MonoImage *image;
+    mono_thread_attach(mono_get_root_domain());
+    image = mono_image_loaded("System.Windows.Forms");
+    return image ? mono_class_from_name(image, "System.Windows.Forms", name) : NULL;
+}
+
+/* Invokes a static method of a Windows Forms class; NULL when it is missing or throws. */
+static MonoObject *invoke_static(const char *className, const char *method, int count, void **args, int *ok)
+{
+    MonoClass *klass = forms_class(className);
+    MonoMethod *target = klass ? mono_class_get_method_from_name(klass, method, count) : NULL;
+    MonoObject *exception = NULL, *result;
+    *ok = 0;
+    if (!target) return NULL;
+    result = mono_runtime_invoke(target, NULL, args, &exception);
+    *ok = exception == NULL;
+    return exception ? NULL : result;
+}
+
+static MonoObject *invoke(MonoObject *target, const char *method, int count, void **args)
+{
+    MonoMethod *found = mono_class_get_method_from_name(mono_object_get_class(target), method, count);
+    MonoObject *exception = NULL, *result;
+    if (!found) return NULL;
+    result = mono_runtime_invoke(found, target, args, &exception);
+    return exception ? NULL : result;
+}
+
+/* The handles of all Windows Forms windows of the process, from the Hwnd.windows table. */
+static intptr_t *all_windows(int *count)
+{
+    MonoClass *hwndClass = forms_class("Hwnd");
+    MonoClassField *field;
+    MonoObject *table = NULL, *values, *counted;
+    MonoArray *array;
+    intptr_t *handles;
+    int index = 0, i, size;
+    void *args[2];
+
+    *count = 0;
+    if (!hwndClass || !(field = mono_class_get_field_from_name(hwndClass, "windows"))) return NULL;
+    mono_field_static_get_value(mono_class_vtable(mono_get_root_domain(), hwndClass), field, &table);
+    if (!table || !(values = invoke(table, "get_Values", 0, NULL)) || !(counted = invoke(values, "get_Count", 0, NULL)))
+        return NULL;
+    size = *(int *)mono_object_unbox(counted);
+    array = mono_array_new(mono_get_root_domain(), mono_get_object_class(), size);
+    args[0] = array;
+    args[1] = &index;
+    invoke(values, "CopyTo", 2, args);
+    handles = calloc(size ? size : 1, sizeof(intptr_t));
+    for (i = 0; i < size; i++) {
+        MonoObject *hwnd = *(MonoObject **)mono_array_addr_with_size(array, sizeof(MonoObject *), i);
+        MonoObject *handle = hwnd ? invoke(hwnd, "get_Handle", 0, NULL) : NULL;
+        intptr_t value = handle ? *(intptr_t *)mono_object_unbox(handle) : 0;
+        int j, known = 0;
+        /* The table holds each window under more than one key. */
+        for (j = 0; j < *count; j++) known |= handles[j] == value;
+        if (value && !known) handles[(*count)++] = value;
+    }
+    return handles;
+}
+
+intptr_t FindWindow(const char *className, const char *windowName)
+{
+    int count, i, ok;
+    intptr_t found = 0;
+    intptr_t *handles;
+
+    (void)className;
+    if (!windowName) return 0;
+    handles = all_windows(&count);
+    for (i = 0; i < count && !found; i++) {
+        MonoString *text = NULL;
+        void *args[2] = { &handles[i], &text };
+        invoke_static("XplatUI", "GetText", 2, args, &ok);
+        if (ok && text) {
+            char *title = mono_string_to_utf8(text);
+            if (strcmp(title, windowName) == 0) found = handles[i];
+            mono_free(title);
+        }
+    }
+    free(handles);
+    return found;
+}
+
+intptr_t FindWindowA(const char *className, const char *windowName)
+{
+    return FindWindow(className, windowName);
+}
+
+intptr_t SendMessage(intptr_t hwnd, int message, intptr_t wParam, intptr_t lParam)
+{
+    int ok;
+    void *args[4] = { &hwnd, &message, &wParam, &lParam };
+    MonoObject *result = invoke_static("XplatUI", "SendMessage", 4, args, &ok);
+    return result ? *(intptr_t *)mono_object_unbox(result) : 0;
+}
+
+static int post(intptr_t hwnd, int message, intptr_t wParam, intptr_t lParam)
+{
+    int ok, posted = 0, count, i;
+    intptr_t *handles;
+    if (hwnd != HWND_BROADCAST) {
+        void *args[4] = { &hwnd, &message, &wParam, &lParam };
+        MonoObject *result = invoke_static("XplatUI", "PostMessage", 4, args, &ok);
+        return result && *(MonoBoolean *)mono_object_unbox(result);
+    }
+    handles = all_windows(&count);
+    for (i = 0; i < count; i++) posted |= post(handles[i], message, wParam, lParam);
+    free(handles);
+    return posted;
+}
+
+intptr_t PostMessage(intptr_t hwnd, intptr_t message, int wParam, intptr_t lParam)
+{
+    return post(hwnd, (int)message, wParam, lParam);
+}
+
+int PostMessageA(int hwnd, int message, int wParam, int lParam)
+{
+    return post(hwnd, message, wParam, lParam);
+}
+
+/* The same name, ignoring case, always gives the same id. */
+intptr_t RegisterWindowMessage(const char *name)
+{
+    static char **names;
+    static int count;
+    int i;
+    intptr_t id = 0;
+    if (!name || !*name) return 0;
+    pthread_mutex_lock(&lock);
+    for (i = 0; i < count && !id; i++)
+        if (strcasecmp(names[i], name) == 0) id = FIRST_REGISTERED_MESSAGE + i;
+    if (!id && count < 0x3FFF) {
+        names = realloc(names, (count + 1) * sizeof(char *));
+        names[count] = strdup(name);
+        id = FIRST_REGISTERED_MESSAGE + count++;
+    }
+    pthread_mutex_unlock(&lock);
+    return id;
+}
+
+intptr_t RegisterWindowMessageA(const char *name)
+{
+    return RegisterWindowMessage(name);
+}
+
+int ChangeWindowMessageFilter(unsigned int message, unsigned int flag)
+{
+    (void)message;
+    (void)flag;
+    return 1;
+}
+
+static int clipboardOpen;
+static pthread_t clipboardOwner;
+
+int OpenClipboard(intptr_t hwnd)
+{
+    int opened = 0;
+    (void)hwnd;
+    pthread_mutex_lock(&lock);
+    if (!clipboardOpen) {
+        clipboardOpen = 1;
+        clipboardOwner = pthread_self();
+        opened = 1;
+    }
+    pthread_mutex_unlock(&lock);
+    return opened;
+}
+
+static int opened_by_caller(void)
+{
+    int owner;
+    pthread_mutex_lock(&lock);
+    owner = clipboardOpen && pthread_equal(clipboardOwner, pthread_self());
+    pthread_mutex_unlock(&lock);
+    return owner;
+}
+
+int EmptyClipboard(void)
+{
+    int ok;
+    if (!opened_by_caller()) return 0;
+    invoke_static("Clipboard", "Clear", 0, NULL, &ok);
+    return ok;
+}
+
+int CloseClipboard(void)
+{
+    if (!opened_by_caller()) return 0;
+    pthread_mutex_lock(&lock);
+    clipboardOpen = 0;
+    pthread_mutex_unlock(&lock);
+    return 1;
+}
