@@ -3,7 +3,8 @@
  * the library under Mono, whose own user32 mapping lacks them. Mapped by
  * Evberen.XO.Utility.dll.config. The windows here are Mono's Windows Forms windows, so each call
  * works through Mono's window layer (System.Windows.Forms.XplatUI and Hwnd) from inside the
- * process, by the embedding API that the mono binary exports.
+ * process, by the embedding API that the mono binary exports. Every call comes from a managed
+ * thread, so it works in that thread's application domain.
  */
 #include <stdint.h>
 #include <string.h>
@@ -24,9 +25,7 @@ static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
 
 static MonoClass *forms_class(const char *name)
 {
-    MonoImage *image;
-    mono_thread_attach(mono_get_root_domain());
-    image = mono_image_loaded("System.Windows.Forms");
+    MonoImage *image = mono_image_loaded("System.Windows.Forms");
     return image ? mono_class_from_name(image, "System.Windows.Forms", name) : NULL;
 }
 
@@ -65,11 +64,11 @@ static intptr_t *all_windows(int *count)
 
     *count = 0;
     if (!hwndClass || !(field = mono_class_get_field_from_name(hwndClass, "windows"))) return NULL;
-    mono_field_static_get_value(mono_class_vtable(mono_get_root_domain(), hwndClass), field, &table);
+    mono_field_static_get_value(mono_class_vtable(mono_domain_get(), hwndClass), field, &table);
     if (!table || !(values = invoke(table, "get_Values", 0, NULL)) || !(counted = invoke(values, "get_Count", 0, NULL)))
         return NULL;
     size = *(int *)mono_object_unbox(counted);
-    array = mono_array_new(mono_get_root_domain(), mono_get_object_class(), size);
+    array = mono_array_new(mono_domain_get(), mono_get_object_class(), size);
     args[0] = array;
     args[1] = &index;
     invoke(values, "CopyTo", 2, args);

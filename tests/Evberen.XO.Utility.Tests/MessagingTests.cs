@@ -1,0 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Evberen.XO.Utility.SystemInteraction.FunctionCalls;
+using Evberen.XO.Utility.SystemInteraction.FunctionCalls.Conversion;
+using Evberen.XO.Utility.SystemInteraction.WindowsMessaging;
+using Xunit;
+
+namespace Evberen.XO.Utility.Tests
+{
+    public class MessagingTests
+    {
+        private class Dispatcher : IFunctionCallDispatcher
+        {
+            public FunctionCallReturnValue Execute(FunctionCall functionCall)
+            {
+                string[] arguments = FunctionCallBinaryConvert.FromBinaryToArguments(functionCall.ArgumentData);
+                if (functionCall.Name == "Fail")
+                {
+                    throw new InvalidOperationException("failed: " + arguments[0]);
+                }
+                return new FunctionCallReturnValue(FunctionCallBinaryConvert.FromArgumentsToBinary(new[] { functionCall.Name + ":" + string.Join("+", arguments) }));
+            }
+        }
+
+        [Fact]
+        public void FunctionCallReachesTheDispatcherByWindowTitle()
+        {
+            // No Dispose: Mono's DestroyWindow cannot destroy a NativeWindow that is not a Control.
+            string title = "Receiver " + Guid.NewGuid();
+            new FunctionCallReceiver(title, new Dispatcher());
+            FunctionCallSender sender = new FunctionCallSender(title);
+
+            FunctionCallReturnValue result = sender.Send(new FunctionCall("Add", FunctionCallBinaryConvert.FromArgumentsToBinary(new[] { "1", "2" })));
+
+
+            Assert.Equal(new[] { "Add:1+2" }, FunctionCallBinaryConvert.FromBinaryToArguments(result.ReturnValueData));
+            InvalidOperationException thrown = Assert.Throws<InvalidOperationException>(
+                () => sender.Send(new FunctionCall("Fail", FunctionCallBinaryConvert.FromArgumentsToBinary(new[] { "x" }))));
+            Assert.Equal("failed: x", thrown.Message);
+        }
+
+        [Fact]
+        public void FunctionCallToAnUnknownWindowThrows()
+        {
+            FunctionCallSender sender = new FunctionCallSender("No window " + Guid.NewGuid());
+
+            Exception thrown = Assert.Throws<Exception>(() => sender.Send(new FunctionCall("Add", new byte[0])));
+            Assert.StartsWith("Could not find window", thrown.Message);
+        }
+
+        [Fact]
+        public void PostedValuesReachMessageReceived()
+        {
+            List<object> received = new List<object>();
+            // Mono cannot create a window without a title, so the messages go to a named window.
+            using (WindowMessaging messaging = new WindowMessaging("Test messages", "Messages " + Guid.NewGuid()))
+            {
+                messaging.MessageReceived += received.Add;
+
+                messaging.SendMessage(42);
+                messaging.SendMessage(5000000000L);
+                Application.DoEvents();
+
+                Assert.Equal(new object[] { 42, 5000000000L }, received.ToArray());
+            }
+        }
+    }
+}
