@@ -69,6 +69,13 @@ namespace Evberen.XO.Utility.Files.Xml
             }
             try
             {
+                // path ends with "/"?
+                if (xPath.EndsWith("/") )
+                {
+                    // remove it!
+                    xPath = xPath.Remove(xPath.Length-1, 1);
+                }
+
                 XmlNode xndResult;
                 xndResult = xmlDoc.SelectSingleNode(xPath);
                 // An existing node is returned without creating anything.
@@ -77,13 +84,6 @@ namespace Evberen.XO.Utility.Files.Xml
 
                 // if we get here the path must be created
                 StringBuilder path = new StringBuilder(50);
-
-                // path ends with "/"?
-                if (xPath.EndsWith("/") )
-                {
-                    // remove it!
-                    xPath = xPath.Remove(xPath.Length-1, 1);
-                }
 				// Builds the path one segment at a time and creates every segment that does not
 				// yet exist. Leading slashes give an empty first segment, and CreateElement
 				// rejects it; the catch then returns null.
