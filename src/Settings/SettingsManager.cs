@@ -225,8 +225,8 @@ namespace Evberen.XO.Utility.Settings
         /// </summary>
         public static void SaveAll(string applicationName, string version)
         {
-            UserFile.Save(EvberenPreferences.GetPacDrive3ToolsUserApplicationDataPath(applicationName, version));
-            AllUsersFile.Save(EvberenPreferences.GetPacDrive3ToolsAllUsersApplicationDataPath(applicationName, version));
+            UserFile.Save(EvberenPreferences.GetPacDrive3ToolsUserApplicationDataPath(applicationName, version) + @"\User.Settings.xml");
+            AllUsersFile.Save(EvberenPreferences.GetPacDrive3ToolsAllUsersApplicationDataPath(applicationName, version) + @"\Settings.xml");
         }
 
         /// <summary>
@@ -255,14 +255,14 @@ namespace Evberen.XO.Utility.Settings
         {
             try
             {
-                UserFile.Load(EvberenPreferences.GetPacDrive3ToolsUserApplicationDataPath(applicationName, version));
+                UserFile.Load(EvberenPreferences.GetPacDrive3ToolsUserApplicationDataPath(applicationName, version) + @"\User.Settings.xml");
             }
             catch
             { }
 
             try
             {
-                AllUsersFile.Load(EvberenPreferences.GetPacDrive3ToolsAllUsersApplicationDataPath(applicationName, version));
+                AllUsersFile.Load(EvberenPreferences.GetPacDrive3ToolsAllUsersApplicationDataPath(applicationName, version) + @"\Settings.xml");
             }
             catch
             { }
