@@ -6,7 +6,6 @@ using Xunit;
 
 namespace Evberen.XO.Utility.Tests
 {
-    [Collection("Console")]
     public class CommandLineTests
     {
         private class RecordingCommand : IBatchCommand

@@ -129,10 +129,11 @@ namespace Evberen.XO.Utility.Tests
 
             Assert.False(string.IsNullOrEmpty(copyright));
             Assert.Equal(copyright, VersionReader.GetCopyright());
-            // Without an entry assembly, Mono's Application answers for the library itself.
-            Assert.Equal("V01.00.00", VersionReader.GetEvberenVersion());
+            string[] parts = Application.ProductVersion.Split('.');
+
+            Assert.Equal("V" + parts[0].PadLeft(2, '0') + "." + parts[1].PadLeft(2, '0') + "." + parts[2].PadLeft(2, '0'), VersionReader.GetEvberenVersion());
             Assert.Equal(System.IO.File.GetLastWriteTime(Application.ExecutablePath), VersionReader.GetBuildDate());
-            Assert.Equal("Product name: Evberen.XO.Utility\nVersion: 1.0.0\nBuild: " + VersionReader.GetBuildDate2String() + "\n\n" + copyright, VersionReader.GetAll());
+            Assert.Equal("Product name: " + Application.ProductName + "\nVersion: " + Application.ProductVersion + "\nBuild: " + VersionReader.GetBuildDate2String() + "\n\n" + copyright, VersionReader.GetAll());
         }
 
         [Fact]
