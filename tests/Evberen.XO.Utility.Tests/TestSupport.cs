@@ -42,7 +42,7 @@ namespace Evberen.XO.Utility.Tests
                         return;
                     }
                     FieldInfo text = dialog.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
-                    seen.Add(dialog.Text + "|" + (text != null ? text.GetValue(dialog) : dialog.Controls.OfType<Label>().First().Text));
+                    seen.Add(dialog.Text + "|" + (text != null ? text.GetValue(dialog) : dialog.Controls.OfType<Label>().Select(label => label.Text).FirstOrDefault()));
                     if (button != null)
                     {
                         dialog.Controls.OfType<Button>().First(b => b.Text == button).PerformClick();
