@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using Evberen.XO.Utility.Files;
 using Evberen.XO.Utility.Files.Ini;
 using Evberen.XO.Utility.Versioning;
 using Xunit;
@@ -9,16 +10,11 @@ namespace Evberen.XO.Utility.Tests
 {
     public class IniTests : IDisposable
     {
-        private readonly string directory = Path.Combine(Path.GetTempPath(), "IniTests" + Guid.NewGuid().ToString("N"));
-
-        public IniTests()
-        {
-            Directory.CreateDirectory(directory);
-        }
+        private readonly string directory = FileHelper.GetTempDirectory();
 
         public void Dispose()
         {
-            Directory.Delete(directory, true);
+            FileHelper.DeleteDirectory(directory);
         }
 
         private string Write(string name, string content)

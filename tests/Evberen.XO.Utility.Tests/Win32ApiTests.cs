@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Windows.Forms;
+using Evberen.XO.Utility.Files;
 using Evberen.XO.Utility.Help;
 using Evberen.XO.Utility.VerifySignature;
 using Evberen.XO.Utility.Win32Api;
@@ -11,16 +12,11 @@ namespace Evberen.XO.Utility.Tests
 {
     public class Win32ApiTests : IDisposable
     {
-        private readonly string directory = Path.Combine(Path.GetTempPath(), "Win32ApiTests" + Guid.NewGuid().ToString("N"));
-
-        public Win32ApiTests()
-        {
-            Directory.CreateDirectory(directory);
-        }
+        private readonly string directory = FileHelper.GetTempDirectory();
 
         public void Dispose()
         {
-            Directory.Delete(directory, true);
+            FileHelper.DeleteDirectory(directory);
         }
 
         private string Run(string program, string arguments)
