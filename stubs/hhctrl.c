@@ -2,7 +2,8 @@
  * Stand-in for the HTML Help viewer of Windows' hhctrl.ocx (HtmlHelpW), for running the library
  * under Mono where it is absent. Mapped by Evberen.XO.Utility.dll.config. No viewer opens: the
  * call answers the handle of the help window when the CHM file part of the path ("file.chm" of
- * "file.chm::/topic.htm>window") is readable and starts with the ITSF header, and 0 otherwise.
+ * "file.chm::/topic.htm>window", backslashes read as slashes) is readable and starts with the ITSF
+ * header, and 0 otherwise.
  */
 #include <stdint.h>
 #include <stdio.h>
@@ -31,6 +32,9 @@ intptr_t HtmlHelpW(intptr_t caller, const uint16_t *file, uint32_t command, intp
     path[length] = '\0';
     if ((part = strstr(path, "::")) != NULL) *part = '\0';
     if ((part = strchr(path, '>')) != NULL) *part = '\0';
+    /* The library passes Windows paths: backslashes separate folders. */
+    for (part = path; *part; part++)
+        if (*part == '\\') *part = '/';
 
     chm = fopen(path, "rb");
     if (!chm) return 0;

@@ -22,18 +22,21 @@ static char *trim(char *s)
     return s;
 }
 
+/* Lines of any length are read whole. */
 static void ini_load(const char *path, ini_t *ini)
 {
-    char buffer[4096];
+    char *buffer = NULL;
+    size_t size = 0;
     FILE *file = fopen(path, "r");
     ini->lines = NULL;
     ini->count = 0;
     if (!file) return;
-    while (fgets(buffer, sizeof buffer, file)) {
+    while (getline(&buffer, &size, file) >= 0) {
         buffer[strcspn(buffer, "\r\n")] = '\0';
         ini->lines = realloc(ini->lines, (ini->count + 1) * sizeof(char *));
         ini->lines[ini->count++] = strdup(buffer);
     }
+    free(buffer);
     fclose(file);
 }
 
@@ -54,56 +57,73 @@ static void ini_free(ini_t *ini)
     free(ini->lines);
 }
 
-/* Copies the section name of a "[name]" line into name and returns 1; 0 for other lines. */
-static int section_name(const char *line, char *name, size_t size)
+/*
+ * Points name at the section name of a "[name]" line and returns the copy of the line it lies in,
+ * for the caller to free; NULL for other lines.
+ */
+static char *section_name(const char *line, char **name)
 {
-    char copy[4096], *text, *close;
-    snprintf(copy, sizeof copy, "%s", line);
-    text = trim(copy);
-    if (*text != '[' || !(close = strchr(text, ']'))) return 0;
+    char *copy = strdup(line), *text = trim(copy), *close;
+    if (*text != '[' || !(close = strchr(text, ']'))) {
+        free(copy);
+        return NULL;
+    }
     *close = '\0';
-    snprintf(name, size, "%s", trim(text + 1));
-    return 1;
+    *name = trim(text + 1);
+    return copy;
 }
 
-/* Splits a "key=value" line into its trimmed parts; 0 for lines without '=' and comments. */
-static int key_value(const char *line, char *key, size_t keySize, char *value, size_t valueSize)
+/*
+ * Points key and value at the trimmed parts of a "key=value" line and returns the copy of the line
+ * they lie in, for the caller to free; NULL for lines without '=' and comments.
+ */
+static char *key_value(const char *line, char **key, char **value)
 {
-    char copy[4096], *text, *equal;
-    snprintf(copy, sizeof copy, "%s", line);
-    text = trim(copy);
-    if (*text == ';' || *text == '[' || !(equal = strchr(text, '='))) return 0;
+    char *copy = strdup(line), *text = trim(copy), *equal;
+    if (*text == ';' || *text == '[' || !(equal = strchr(text, '='))) {
+        free(copy);
+        return NULL;
+    }
     *equal = '\0';
-    snprintf(key, keySize, "%s", trim(text));
-    snprintf(value, valueSize, "%s", trim(equal + 1));
-    return 1;
+    *key = trim(text);
+    *value = trim(equal + 1);
+    return copy;
 }
 
 /* Index of the header line of the section, or -1. */
 static int find_section(ini_t *ini, const char *section)
 {
-    char name[4096];
-    int i;
+    char *copy, *name;
+    int i, found;
     for (i = 0; i < ini->count; i++)
-        if (section_name(ini->lines[i], name, sizeof name) && strcasecmp(name, section) == 0) return i;
+        if ((copy = section_name(ini->lines[i], &name))) {
+            found = strcasecmp(name, section) == 0;
+            free(copy);
+            if (found) return i;
+        }
     return -1;
 }
 
 /* Index just past the last line of the section that starts at header. */
 static int section_end(ini_t *ini, int header)
 {
-    char name[4096];
+    char *copy = NULL, *name;
     int i = header + 1;
-    while (i < ini->count && !section_name(ini->lines[i], name, sizeof name)) i++;
+    while (i < ini->count && !(copy = section_name(ini->lines[i], &name))) i++;
+    free(copy);
     return i;
 }
 
 static int find_key(ini_t *ini, int header, const char *key)
 {
-    char name[4096], value[4096];
-    int i, end = section_end(ini, header);
+    char *copy, *name, *value;
+    int i, found, end = section_end(ini, header);
     for (i = header + 1; i < end; i++)
-        if (key_value(ini->lines[i], name, sizeof name, value, sizeof value) && strcasecmp(name, key) == 0) return i;
+        if ((copy = key_value(ini->lines[i], &name, &value))) {
+            found = strcasecmp(name, key) == 0;
+            free(copy);
+            if (found) return i;
+        }
     return -1;
 }
 
@@ -171,11 +191,14 @@ int GetPrivateProfileSectionNamesA(char *buffer, int size, const char *path)
 {
     ini_t ini;
     list_t list = { NULL, 0 };
-    char name[4096];
+    char *copy, *name;
     int i;
     ini_load(path, &ini);
     for (i = 0; i < ini.count; i++)
-        if (section_name(ini.lines[i], name, sizeof name)) list_add(&list, name);
+        if ((copy = section_name(ini.lines[i], &name))) {
+            list_add(&list, name);
+            free(copy);
+        }
     ini_free(&ini);
     return list_copy(&list, buffer, size);
 }
@@ -184,7 +207,7 @@ int GetPrivateProfileStringA(const char *section, const char *key, const char *d
 {
     ini_t ini;
     list_t list = { NULL, 0 };
-    char name[4096], value[4096], fallback[4096];
+    char *copy, *name, *value;
     int header, line, i, end, result;
 
     if (!section) return GetPrivateProfileSectionNamesA(buffer, size, path);
@@ -193,14 +216,17 @@ int GetPrivateProfileStringA(const char *section, const char *key, const char *d
     if (!key) {
         if (header >= 0)
             for (i = header + 1, end = section_end(&ini, header); i < end; i++)
-                if (key_value(ini.lines[i], name, sizeof name, value, sizeof value)) list_add(&list, name);
+                if ((copy = key_value(ini.lines[i], &name, &value))) {
+                    list_add(&list, name);
+                    free(copy);
+                }
         ini_free(&ini);
         return list_copy(&list, buffer, size);
     }
     line = header >= 0 ? find_key(&ini, header, key) : -1;
     if (line >= 0) {
         char *text;
-        key_value(ini.lines[line], name, sizeof name, value, sizeof value);
+        copy = key_value(ini.lines[line], &name, &value);
         text = value;
         /* One pair of enclosing quotes is removed. */
         if (strlen(text) >= 2 && (text[0] == '"' || text[0] == '\'') && text[strlen(text) - 1] == text[0]) {
@@ -210,10 +236,11 @@ int GetPrivateProfileStringA(const char *section, const char *key, const char *d
         result = string_copy(text, buffer, size);
     } else {
         /* Trailing blanks of the default are dropped. */
-        snprintf(fallback, sizeof fallback, "%s", def ? def : "");
-        for (i = (int)strlen(fallback); i > 0 && fallback[i - 1] == ' '; i--) fallback[i - 1] = '\0';
-        result = string_copy(fallback, buffer, size);
+        copy = strdup(def ? def : "");
+        for (i = (int)strlen(copy); i > 0 && copy[i - 1] == ' '; i--) copy[i - 1] = '\0';
+        result = string_copy(copy, buffer, size);
     }
+    free(copy);
     ini_free(&ini);
     return result;
 }
@@ -227,15 +254,18 @@ int GetPrivateProfileSectionA(const char *section, char *buffer, int size, const
 {
     ini_t ini;
     list_t list = { NULL, 0 };
-    char name[4096], value[4096], entry[8200];
+    char *copy, *name, *value, *entry;
     int header, i, end;
     ini_load(path, &ini);
     header = find_section(&ini, section);
     if (header >= 0)
         for (i = header + 1, end = section_end(&ini, header); i < end; i++)
-            if (key_value(ini.lines[i], name, sizeof name, value, sizeof value)) {
-                snprintf(entry, sizeof entry, "%s=%s", name, value);
+            if ((copy = key_value(ini.lines[i], &name, &value))) {
+                entry = malloc(strlen(name) + strlen(value) + 2);
+                sprintf(entry, "%s=%s", name, value);
                 list_add(&list, entry);
+                free(entry);
+                free(copy);
             }
     ini_free(&ini);
     return list_copy(&list, buffer, size);

@@ -4,18 +4,23 @@
  * Evberen.XO.Utility.dll.config. The windows here are Mono's Windows Forms windows, so each call
  * works through Mono's window layer (System.Windows.Forms.XplatUI and Hwnd) from inside the
  * process, by the embedding API that the mono binary exports. Every call comes from a managed
- * thread, so it works in that thread's application domain.
+ * thread, so it works in that thread's application domain. SendMessage to a window of another
+ * thread hands the call to that thread's message loop and waits for the window procedure's
+ * answer, handling what is sent to the caller's own windows meanwhile, as Windows does.
  */
 #include <stdint.h>
 #include <string.h>
 #include <strings.h>
 #include <stdlib.h>
 #include <pthread.h>
+#include <unistd.h>
 #include <mono/metadata/appdomain.h>
 #include <mono/metadata/assembly.h>
 #include <mono/metadata/class.h>
+#include <mono/metadata/debug-helpers.h>
 #include <mono/metadata/image.h>
 #include <mono/metadata/object.h>
+#include <mono/metadata/reflection.h>
 #include <mono/metadata/threads.h>
 
 #define HWND_BROADCAST ((intptr_t)0xffff)
@@ -113,11 +118,76 @@ intptr_t FindWindowA(const char *className, const char *windowName)
     return FindWindow(className, windowName);
 }
 
+static MonoObject *field_value(MonoObject *target, const char *name)
+{
+    MonoClassField *field = target ? mono_class_get_field_from_name(mono_object_get_class(target), name) : NULL;
+    MonoObject *value = NULL;
+    if (field) mono_field_get_value(target, field, &value);
+    return value;
+}
+
+static void set_field(MonoObject *target, const char *name, void *value)
+{
+    mono_field_set_value(target, mono_class_get_field_from_name(mono_object_get_class(target), name), value);
+}
+
+static MonoObject *new_forms_object(const char *className)
+{
+    MonoObject *created = mono_object_new(mono_domain_get(), forms_class(className));
+    mono_runtime_object_init(created);
+    return created;
+}
+
+/*
+ * Mono's window layer runs a call on the thread that owns the window when it gets an
+ * AsyncMethodData: a delegate on the static NativeWindow.WndProc(IntPtr, Msg, IntPtr, IntPtr), its
+ * arguments and an AsyncMethodResult that completes with the window procedure's answer. The caller
+ * handles its own messages until then.
+ */
+static intptr_t send_to_owner(intptr_t hwnd, int message, intptr_t wParam, intptr_t lParam)
+{
+    MonoDomain *domain = mono_domain_get();
+    MonoClass *nativeWindow = forms_class("NativeWindow");
+    MonoMethodDesc *description = mono_method_desc_new("System.Delegate:CreateDelegate(System.Type,System.Reflection.MethodInfo)", 1);
+    MonoMethod *createDelegate = mono_method_desc_search_in_class(description, mono_class_from_name(mono_get_corlib(), "System", "Delegate"));
+    MonoObject *data = new_forms_object("AsyncMethodData"), *result = new_forms_object("AsyncMethodResult");
+    MonoObject *method, *exception = NULL, *done, *answer;
+    MonoArray *arguments = mono_array_new(domain, mono_get_object_class(), 4);
+    void *createArgs[2], *sendArgs[1] = { data };
+    int ok;
+
+    mono_method_desc_free(description);
+    createArgs[0] = mono_type_get_object(domain, mono_class_get_type(forms_class("XplatUIX11/WndProcDelegate")));
+    createArgs[1] = mono_method_get_object(domain, mono_class_get_method_from_name(nativeWindow, "WndProc", 4), nativeWindow);
+    method = mono_runtime_invoke(createDelegate, NULL, createArgs, &exception);
+    if (exception) return 0;
+    mono_array_setref(arguments, 0, mono_value_box(domain, mono_get_intptr_class(), &hwnd));
+    mono_array_setref(arguments, 1, mono_value_box(domain, forms_class("Msg"), &message));
+    mono_array_setref(arguments, 2, mono_value_box(domain, mono_get_intptr_class(), &wParam));
+    mono_array_setref(arguments, 3, mono_value_box(domain, mono_get_intptr_class(), &lParam));
+    set_field(data, "Handle", &hwnd);
+    set_field(data, "Method", method);
+    set_field(data, "Args", arguments);
+    set_field(data, "Result", result);
+    invoke_static("XplatUI", "SendAsyncMethod", 1, sendArgs, &ok);
+    if (!ok) return 0;
+    while ((done = invoke(result, "get_IsCompleted", 0, NULL)) && !*(MonoBoolean *)mono_object_unbox(done)) {
+        invoke_static("Application", "DoEvents", 0, NULL, &ok);
+        usleep(1000);
+    }
+    answer = invoke(result, "EndInvoke", 0, NULL);
+    return answer ? *(intptr_t *)mono_object_unbox(answer) : 0;
+}
+
 intptr_t SendMessage(intptr_t hwnd, int message, intptr_t wParam, intptr_t lParam)
 {
     int ok;
     void *args[4] = { &hwnd, &message, &wParam, &lParam };
-    MonoObject *result = invoke_static("XplatUI", "SendMessage", 4, args, &ok);
+    MonoObject *window = invoke_static("Hwnd", "ObjectFromHandle", 1, args, &ok);
+    MonoObject *owner = field_value(field_value(window, "queue"), "thread");
+    MonoObject *result;
+    if (owner && owner != (MonoObject *)mono_thread_current()) return send_to_owner(hwnd, message, wParam, lParam);
+    result = invoke_static("XplatUI", "SendMessage", 4, args, &ok);
     return result ? *(intptr_t *)mono_object_unbox(result) : 0;
 }
 

@@ -7,7 +7,7 @@ namespace Evberen.XO.Utility.Example
 {
     /// <summary>
     /// Compares two software versions given on the command line, for example
-    /// "-compare 1.2 SP1 -with V1.10".
+    /// -compare "1.2 SP1" -with V1.10.
     /// </summary>
     public class CompareVersionsCommand : IBatchCommand
     {

@@ -79,6 +79,11 @@ namespace Evberen.XO.Utility.Tests
             Assert.Equal("Value", ini.ReadValue("main", "KEY"));
             Assert.Equal(new string('x', 600), ini.ReadValue("Second", "Long"));
             Assert.Equal(new[] { "Main", "Second" }, ini.GetSectionNames());
+            ini.WriteValue("Second", "Huge", new string('y', 70000));
+            ini.WriteValue("Second", "Big", new string('z', 5000));
+            Assert.Equal(new string('y', 70000), ini.ReadValue("Second", "Huge"));
+            Assert.Equal(new string('z', 5000), ini.ReadValue("Second", "Big"));
+            Assert.Equal(7, File.ReadAllLines(path).Length);
 
             ini.WriteValue("Main", "Key", null);
             Assert.Equal("", ini.ReadValue("Main", "Key"));

@@ -66,6 +66,7 @@ namespace Evberen.XO.Utility.Tests
             Assert.NotEqual(0, help.ShowSearchPage());
             Assert.NotEqual(0, help.ShowIndex("axis"));
             Assert.Equal(0, other.ShowContentPage());
+            Assert.NotEqual(0, new ChmHelp(directory + "\\help.chm").ShowContentPage());
             Assert.Equal(0, other.ShowTopic(17));
             Assert.Throws<FileNotFoundException>(() => new ChmHelp(Path.Combine(directory, "missing.chm")));
         }
