@@ -7,7 +7,7 @@ namespace Evberen.XO.Utility.Conversion
 	{
 		public static void StringToBytes(string value, byte[] data, int start)
 		{
-			StringToBytes(value, data, start, value.Length - start);
+			StringToBytes(value, data, start, value.Length);
 		}
 
 		public static void StringToBytes(string value, byte[] data, int start, int length)
@@ -85,15 +85,15 @@ namespace Evberen.XO.Utility.Conversion
 		public static void Int32ToFourBytes(int value, byte[] byteArray, int start)
 		{
 			byteArray[start] = (byte)(value % 256);
-			byteArray[start + 1] = (byte)(value / 256);
-			byteArray[start + 2] = (byte)(value / 256 / 256);
-			byteArray[start + 3] = (byte)(value / 256 / 256 / 256);
+			byteArray[start + 1] = (byte)(value >> 8);
+			byteArray[start + 2] = (byte)(value >> 16);
+			byteArray[start + 3] = (byte)(value >> 24);
 		}
 
 		public static void Int32ToTwoBytes(int value, byte[] byteArray, int start)
 		{
 			byteArray[start] = (byte)(value % 256);
-			byteArray[start + 1] = (byte)(value / 256);
+			byteArray[start + 1] = (byte)(value >> 8);
 		}
 
 		public static void Int32ToOneByte(int value, byte[] byteArray, int start)

@@ -294,12 +294,12 @@ namespace Evberen.XO.Utility.InstalledTools
                     // and logged.
                     foreach (string subName in vijeoDesignerKey.GetSubKeyNames())
                     {
-                        if (subName == this.VijeoDesignerRegistryKey)
+                        if (string.Equals(subName, this.VijeoDesignerRegistryKey, StringComparison.OrdinalIgnoreCase))
                         {
                             vijeoFrameKey = vijeoDesignerKey.OpenSubKey(subName);
                             foreach (string vijeoFrameVersionName in vijeoFrameKey.GetSubKeyNames())
                             {
-                                if (vijeoFrameVersionName == "Vijeo-Frame")
+                                if (string.Equals(vijeoFrameVersionName, "Vijeo-Frame", StringComparison.OrdinalIgnoreCase))
                                 {
                                     vijeoDesignerVersionKey = vijeoFrameKey.OpenSubKey(vijeoFrameVersionName);
                                     break;
@@ -504,14 +504,14 @@ namespace Evberen.XO.Utility.InstalledTools
         {
             var installedTools = new List<InstalledTool>();
 
-            // Path.Combine throws if the version is null, which happens with the parameterless
-            // constructor.
-            string legacyServiceToolsDirectory = Path.Combine(this.soMachineSoftwareInstallDirectory, this._informationalVersion, @"LogicBuilder\Firmware\Tools");
+            // Without a version, which is the case with the parameterless constructor, there is no
+            // version folder, and the tools below it are skipped (File.Exists(null) is false).
+            string legacyServiceToolsDirectory = this._informationalVersion == null ? null : Path.Combine(this.soMachineSoftwareInstallDirectory, this._informationalVersion, @"LogicBuilder\Firmware\Tools");
             // Takes the first file in the directory whose full path matches the pattern, ignoring
             // case. Directory order decides between several matches.
-            string atvWizardFirmwareLoaderPath = this.SearchFileInDirectory(Path.Combine(legacyServiceToolsDirectory, this.ATVFirmwareLoaderToolSubDir), this.ATVFirmwareLoaderToolNamePattern);
-            string execLoaderWizardUSBPath = Path.Combine(legacyServiceToolsDirectory, this.ExecLoaderWizardUSBToolSubPath);
-            string execLoaderWizardSerialPath = Path.Combine(legacyServiceToolsDirectory, this.ExecLoaderWizardSerialToolSubPath);
+            string atvWizardFirmwareLoaderPath = legacyServiceToolsDirectory == null ? null : this.SearchFileInDirectory(Path.Combine(legacyServiceToolsDirectory, this.ATVFirmwareLoaderToolSubDir), this.ATVFirmwareLoaderToolNamePattern);
+            string execLoaderWizardUSBPath = legacyServiceToolsDirectory == null ? null : Path.Combine(legacyServiceToolsDirectory, this.ExecLoaderWizardUSBToolSubPath);
+            string execLoaderWizardSerialPath = legacyServiceToolsDirectory == null ? null : Path.Combine(legacyServiceToolsDirectory, this.ExecLoaderWizardSerialToolSubPath);
             string vijeoDesignerRuntimeInstallerPath = Path.Combine(this.GetPathOfVijeoFrameDirFromRegistry(), this.VijeoDesignerRuntimeInstallerToolName);
 
             if (atvWizardFirmwareLoaderPath != null && File.Exists(atvWizardFirmwareLoaderPath))

@@ -117,10 +117,10 @@ namespace Evberen.XO.Utility.Printing
                 }
 
                 Directory.CreateDirectory(path);
-                // FileMode.CreateNew throws when the file already exists, so an existing file is
-                // never overwritten and the method returns false. On a throw here or in the copy
-                // loop, the streams opened before it stay open.
-                BinaryWriter ostr = new BinaryWriter(new FileStream(path + "\\" + filename, FileMode.CreateNew));
+                // FileMode.Create overwrites an existing file, so each print starts from the
+                // template. On a throw here or in the copy loop, the streams opened before it stay
+                // open.
+                BinaryWriter ostr = new BinaryWriter(new FileStream(path + "\\" + filename, FileMode.Create));
                 int x;
                 while ((x = ist.ReadByte()) != -1)
                 {

@@ -379,9 +379,7 @@ namespace Evberen.XO.Utility.ProgressHandling
             if (tt < milliseconds)
                 return 0;
 
-            // The rate counts minProgress as done work, while PercentElapsed and LeftPosition
-            // measure currentPosition from zero against the range width.
-            long cp = minProgress + currentPosition;
+            long cp = currentPosition;
 
             long tempDiv = 0;
 
@@ -457,12 +455,12 @@ namespace Evberen.XO.Utility.ProgressHandling
         public bool SetCurrentPosition(long position)
         {
 
-            // Accepts positions in [minProgress, maxProgress] inclusive, although the other
-            // members treat currentPosition as an offset from zero.
+            // Accepts positions in [minProgress, maxProgress] inclusive and keeps them, like the
+            // other members, as an offset from minProgress.
             if ( position < minProgress || position > maxProgress)
                 return false;
 
-            currentPosition = position;
+            currentPosition = position - minProgress;
 
             return true;
         }

@@ -246,12 +246,15 @@ namespace Evberen.XO.Utility.Settings
         public void Save(string path)
         {
             CreateParentDirectory(path);
-            // FileMode.Create truncates an existing file, so a failure during writing leaves a
-            // partial file.
-            using (System.IO.FileStream fs = new System.IO.FileStream(path,
-                FileMode.Create, FileAccess.Write))
+            // The document is written to memory first, so a save that a BeforeSave handler
+            // cancels leaves the file as it was.
+            using (MemoryStream ms = new MemoryStream())
             {
-                Save(fs);
+                Save(ms);
+                if (ms.Length > 0)
+                {
+                    File.WriteAllBytes(path, ms.ToArray());
+                }
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Evberen.XO.Utility.Comparison;
@@ -52,6 +53,12 @@ namespace Evberen.XO.Utility.Tests
             BitConverterExtensions.StringToBytes("abcd", bytes, 1, 4);
             Assert.Equal("abcd", BitConverterExtensions.BytesToString(bytes, 1, 4));
             Assert.Equal("abcd\0", BitConverterExtensions.BytesToString(bytes, 1));
+            BitConverterExtensions.StringToBytes("ABCD", data, 2);
+            Assert.Equal("ABCD", BitConverterExtensions.BytesToString(data, 2, 4));
+
+            BitConverterExtensions.Int32ToFourBytes(-300, data, 0);
+            BitConverterExtensions.Int32ToTwoBytes(-2, data, 4);
+            Assert.Equal(new byte[] { 0xD4, 0xFE, 0xFF, 0xFF, 0xFE, 0xFF }, data.Take(6));
         }
 
         [Fact]

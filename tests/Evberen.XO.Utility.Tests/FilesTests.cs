@@ -109,7 +109,7 @@ namespace Evberen.XO.Utility.Tests
 
             string html = HtmlGenerator.GetHtml(listView, "#eeeeee", false, true);
 
-            Assert.Contains("border=\"1\"", html);
+            Assert.Contains("border=\"0\"", html);
             Assert.Contains("<tr bgcolor=\"#eeeeee\">", html);
             Assert.Contains("<b>Name &lt;id&gt;</b>", html);
             Assert.Contains("<div align=\"right\"><b>Wert</b></div>", html);
@@ -144,6 +144,26 @@ namespace Evberen.XO.Utility.Tests
             Assert.NotNull(loaded.DocumentElement.SelectSingleNode("item"));
             Assert.Equal("", new EvberenXmlDocument().ApplicationName);
             Assert.Contains("ISO-8859-1", File.ReadAllText(path));
+        }
+
+        [Fact]
+        public void AnOldDocumentIsUpdatedToTheEvberenFormInPlace()
+        {
+            XmlDocument old = new XmlDocument();
+            old.LoadXml("<old><item a='1'><sub/></item></old>");
+            XmlDocument withProperties = new XmlDocument();
+            withProperties.LoadXml("<old><properties version='3.0.0.0'/></old>");
+
+            EvberenXmlDocument.UpdateEvberenXmlDocumentHeader(old, "config");
+            EvberenXmlDocument.UpdateEvberenXmlDocumentHeader(withProperties, "config");
+
+            Assert.Equal(XmlNodeType.XmlDeclaration, old.FirstChild.NodeType);
+            Assert.StartsWith("Copyright (C) ", old.FirstChild.NextSibling.Value);
+            Assert.Equal("config", old.DocumentElement.Name);
+            Assert.NotNull(old.SelectSingleNode("/config/item[@a='1']/sub"));
+            Assert.Equal("1.0.0.0", old.SelectSingleNode("/config/properties/@version").Value);
+            Assert.Equal("3.0.0.0", withProperties.SelectSingleNode("/config/properties/@version").Value);
+            Assert.Equal(1, withProperties.SelectNodes("//properties").Count);
         }
 
         [Fact]

@@ -92,5 +92,26 @@ namespace Evberen.XO.Utility.Tests
                 Registry.LocalMachine.DeleteSubKeyTree(license);
             }
         }
+
+        [Fact]
+        public void WithoutAVersionTheRuntimeInstallerIsStillFoundThroughTheRegistry()
+        {
+            string runtimeLoader = Touch(Path.Combine("Vijeo", "RuntimeLoader.exe"));
+            const string vijeo = @"SOFTWARE\JaldeMex\Vijeo-Designer62";
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(vijeo + @"\Vijeo-Frame\Install"))
+            {
+                key.SetValue("WBPATH", Path.Combine(directory, "Vijeo"));
+            }
+            try
+            {
+                InstalledTool[] all = new InstalledToolsFinder().GetInstalledTools();
+
+                Assert.Equal(new[] { runtimeLoader }, all.Where(tool => tool.ToolCategory == ToolCategory.LegacyServiceTool).Select(tool => tool.ExecutablePath));
+            }
+            finally
+            {
+                Registry.LocalMachine.DeleteSubKeyTree(vijeo);
+            }
+        }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Threading;
 using System.Windows.Forms;
 using Evberen.XO.Utility.SystemInteraction.FunctionCalls;
 using Evberen.XO.Utility.SystemInteraction.FunctionCalls.Conversion;
@@ -41,6 +42,32 @@ namespace Evberen.XO.Utility.Tests
         }
 
         [Fact]
+        public void FunctionCallReachesAReceiverOnAnotherUiThread()
+        {
+            string title = "Receiver " + Guid.NewGuid();
+            ManualResetEvent created = new ManualResetEvent(false);
+            Thread receiverThread = new Thread(() =>
+            {
+                new FunctionCallReceiver(title, new Dispatcher());
+                created.Set();
+                Application.Run();
+            });
+            receiverThread.SetApartmentState(ApartmentState.STA);
+            receiverThread.IsBackground = true;
+            receiverThread.Start();
+            created.WaitOne();
+            FunctionCallSender sender = new FunctionCallSender(title);
+
+            FunctionCallReturnValue first = sender.Send(new FunctionCall("Add", FunctionCallBinaryConvert.FromArgumentsToBinary(new[] { "1", "2" })));
+            FunctionCallReturnValue second = sender.Send(new FunctionCall("Mul", FunctionCallBinaryConvert.FromArgumentsToBinary(new[] { "3" })));
+
+            Assert.Equal(new[] { "Add:1+2" }, FunctionCallBinaryConvert.FromBinaryToArguments(first.ReturnValueData));
+            Assert.Equal(new[] { "Mul:3" }, FunctionCallBinaryConvert.FromBinaryToArguments(second.ReturnValueData));
+            Assert.Throws<InvalidOperationException>(
+                () => sender.Send(new FunctionCall("Fail", FunctionCallBinaryConvert.FromArgumentsToBinary(new[] { "y" }))));
+        }
+
+        [Fact]
         public void FunctionCallToAnUnknownWindowThrows()
         {
             FunctionCallSender sender = new FunctionCallSender("No window " + Guid.NewGuid());
@@ -53,7 +80,6 @@ namespace Evberen.XO.Utility.Tests
         public void PostedValuesReachMessageReceived()
         {
             List<object> received = new List<object>();
-            // Mono cannot create a window without a title, so the messages go to a named window.
             using (WindowMessaging messaging = new WindowMessaging("Test messages", "Messages " + Guid.NewGuid()))
             {
                 messaging.MessageReceived += received.Add;
@@ -61,8 +87,25 @@ namespace Evberen.XO.Utility.Tests
                 messaging.SendMessage(42);
                 messaging.SendMessage(5000000000L);
                 Application.DoEvents();
+                messaging.SendMessage("Grüße");
 
-                Assert.Equal(new object[] { 42, 5000000000L }, received.ToArray());
+                Assert.Equal(new object[] { 42, 5000000000L, "Grüße" }, received.ToArray());
+            }
+        }
+
+        [Fact]
+        public void BroadcastValuesReachMessageReceived()
+        {
+            List<object> received = new List<object>();
+            using (WindowMessaging messaging = new WindowMessaging("Broadcast " + Guid.NewGuid()))
+            {
+                messaging.MessageReceived += received.Add;
+
+                messaging.SendMessage(7);
+                Application.DoEvents();
+
+                Assert.Equal((IntPtr)0xffff, messaging.WindowHandle);
+                Assert.Equal(new object[] { 7 }, received.ToArray());
             }
         }
     }

@@ -89,8 +89,11 @@ namespace Evberen.XO.Utility.Tests
             {
                 Assert.True(File.Exists(Path.Combine(output, "images", image)), image);
             }
+            manager.Register(new Page("Third page", 7));
+            manager.Print(manager.GetPrintablePages(), output);
+            Assert.Contains("Third page of Tool&trade;", File.ReadAllText(Path.Combine(output, "index.html")));
             manager.UnRegister(second);
-            Assert.Equal(2, manager.GetPrintablePages().Count);
+            Assert.Equal(3, manager.GetPrintablePages().Count);
         }
 
         [Fact]

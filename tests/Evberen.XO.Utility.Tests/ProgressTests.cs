@@ -9,7 +9,7 @@ namespace Evberen.XO.Utility.Tests
         [Fact]
         public void ProgressStepsAndReportsPercentagesRatesAndTimes()
         {
-            NamedProgress progress = new NamedProgress(0, 200);
+            NamedProgress progress = new NamedProgress(100, 300);
 
             Assert.True(progress.SetStep(5));
             Assert.False(progress.SetStep(0));
@@ -32,6 +32,9 @@ namespace Evberen.XO.Utility.Tests
             Assert.Equal(9, progress.LeftSeconds);
             Assert.Equal("00:00:09", progress.FormatLeftTime());
             Assert.Equal("00:00:01", progress.FormatElapsedTime());
+            Assert.True(progress.SetCurrentPosition(200));
+            Assert.Equal(50, progress.PercentElapsed);
+            Assert.Equal(100, progress.RatePerSecond);
         }
 
         [Fact]

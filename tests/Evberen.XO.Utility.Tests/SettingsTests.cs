@@ -90,10 +90,12 @@ namespace Evberen.XO.Utility.Tests
 
             Assert.Null(settings["g", "p"]);
             Assert.Contains("kept", File.ReadAllText(path));
-            FileSettings cancelled = new FileSettings(Path.Combine(directory, "cancelled.xml"));
+            string saved = File.ReadAllText(path);
+            FileSettings cancelled = new FileSettings(path);
+            cancelled.Set("g", "p", "changed");
             cancelled.BeforeSave += (sender, args) => { };
             cancelled.Save();
-            Assert.Equal(0, new FileInfo(Path.Combine(directory, "cancelled.xml")).Length);
+            Assert.Equal(saved, File.ReadAllText(path));
         }
 
         [Fact]

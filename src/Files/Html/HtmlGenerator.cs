@@ -115,9 +115,6 @@ namespace Evberen.XO.Utility.Files.Html
 		{
 			System.Text.StringBuilder builder = new System.Text.StringBuilder(1000);
 
-			// The hasBorder argument is overwritten here, so the table always gets border="1".
-			hasBorder = true;
-
 			builder.Append("<table width=\"100%\" border=\"" + (hasBorder ? "1" : "0") + "\" cellpadding=\"2\" cellspacing=\"0\" style=\"border-collapse: collapse;\" bordercolor=\"#cccccc\">" + Environment.NewLine);
 			builder.Append("<tr bgcolor=\"" + headerColor + "\">" + Environment.NewLine);
 

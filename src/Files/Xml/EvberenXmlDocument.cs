@@ -190,20 +190,17 @@ namespace Evberen.XO.Utility.Files.Xml
 				throw new ArgumentNullException();
 			}
 
-			XmlDocument clone = new EvberenXmlDocument();
-			// Setting InnerText replaces the new root's children with a single text node holding
-			// all the old text, so child elements and their markup are not kept.
-			clone.DocumentElement.InnerText = xmlDocument.DocumentElement.InnerText;
+			XmlDocument clone = new EvberenXmlDocument(rootNodeName);
+			// The new root takes the old root's child content with its markup in place of the
+			// new properties, which are added again only when the old content has none.
+			clone.DocumentElement.InnerXml = xmlDocument.DocumentElement.InnerXml;
 
-			// SelectSingleNode on the document looks only at the top level, so this finds no node
-			// there and properties are added a second time.
-			if ( clone.SelectSingleNode("properties") == null )
+			if ( clone.DocumentElement.SelectSingleNode("properties") == null )
 			{
 				AddProperties(clone, DateTime.Now);
 			}
 
-			// This assigns only the local parameter, so the caller's document is not changed.
-			xmlDocument = clone;
+			xmlDocument.InnerXml = clone.InnerXml;
 		}
 
 		/// <summary>

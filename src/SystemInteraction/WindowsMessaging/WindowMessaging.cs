@@ -99,7 +99,7 @@ namespace Evberen.XO.Utility.SystemInteraction.WindowsMessaging
 
             //Assign default values to the parameter used when creating a win
             CreateParams createParams = new CreateParams();
-            createParams.Caption = pointToPointName;
+            createParams.Caption = pointToPointName ?? string.Empty;
 
             //Create the actual window
             this.CreateHandle(createParams);
@@ -200,11 +200,11 @@ namespace Evberen.XO.Utility.SystemInteraction.WindowsMessaging
             object messageObject = null;
             int messageType;
             IntPtr intPtr;
-            if (m.Msg == MessageId.ToInt32())
+            if (m.Msg == MessageId.ToInt32() || m.Msg == WM_COPYDATA)
             {
                 try
                 {
-                    messageType = (int)m.WParam;
+                    messageType = m.Msg == WM_COPYDATA ? WM_COPYDATA : (int)m.WParam;
 
                     switch (messageType)
                     {
@@ -219,6 +219,7 @@ namespace Evberen.XO.Utility.SystemInteraction.WindowsMessaging
                             messageObject = m.LParam.ToInt64();
                             break;
                         case WM_COPYDATA:
+                            messageObject = ((COPYDATASTRUCT)m.GetLParam(typeof(COPYDATASTRUCT))).lpData;
                             break;
                         default:
                             break;
