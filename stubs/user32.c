@@ -7,6 +7,8 @@
  * thread, so it works in that thread's application domain. SendMessage to a window of another
  * thread hands the call to that thread's message loop and waits for the window procedure's
  * answer, handling what is sent to the caller's own windows meanwhile, as Windows does.
+ * SendMessage and PostMessage to HWND_BROADCAST go to every window in turn; a broadcast's
+ * SendMessage answers 0.
  */
 #include <stdint.h>
 #include <string.h>
@@ -181,11 +183,18 @@ static intptr_t send_to_owner(intptr_t hwnd, int message, intptr_t wParam, intpt
 
 intptr_t SendMessage(intptr_t hwnd, int message, intptr_t wParam, intptr_t lParam)
 {
-    int ok;
+    int ok, count, i;
     void *args[4] = { &hwnd, &message, &wParam, &lParam };
-    MonoObject *window = invoke_static("Hwnd", "ObjectFromHandle", 1, args, &ok);
-    MonoObject *owner = field_value(field_value(window, "queue"), "thread");
-    MonoObject *result;
+    MonoObject *window, *owner, *result;
+    intptr_t *handles;
+    if (hwnd == HWND_BROADCAST) {
+        handles = all_windows(&count);
+        for (i = 0; i < count; i++) SendMessage(handles[i], message, wParam, lParam);
+        free(handles);
+        return 0;
+    }
+    window = invoke_static("Hwnd", "ObjectFromHandle", 1, args, &ok);
+    owner = field_value(field_value(window, "queue"), "thread");
     if (owner && owner != (MonoObject *)mono_thread_current()) return send_to_owner(hwnd, message, wParam, lParam);
     result = invoke_static("XplatUI", "SendMessage", 4, args, &ok);
     return result ? *(intptr_t *)mono_object_unbox(result) : 0;

@@ -103,9 +103,10 @@ namespace Evberen.XO.Utility.Tests
 
                 messaging.SendMessage(7);
                 Application.DoEvents();
+                messaging.SendMessage("Achse 1 bereit");
 
                 Assert.Equal((IntPtr)0xffff, messaging.WindowHandle);
-                Assert.Equal(new object[] { 7 }, received.ToArray());
+                Assert.Equal(new object[] { 7, "Achse 1 bereit" }, received.ToArray());
             }
         }
     }
