@@ -39,7 +39,11 @@ namespace Evberen.XO.Utility.CommandLine
             if (commands.Count > 0)
             {
                 IBatchCommand firstCommand = (IBatchCommand)commands[0];
-                if (command.ArgumentNames.Length > firstCommand.ArgumentNames.Length)
+                // A command without argument names (null) counts as having none.
+                int argumentCount = command.ArgumentNames == null ? 0 : command.ArgumentNames.Length;
+                int firstArgumentCount = firstCommand.ArgumentNames == null ? 0 : firstCommand.ArgumentNames.Length;
+                if (argumentCount > firstArgumentCount)
+
                 {
                     commands.Insert(0, command);
                     return;

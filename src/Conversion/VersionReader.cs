@@ -28,7 +28,7 @@ namespace Evberen.XO.Utility.Conversion
         #region constructors
 
         public VersionReader(Version version) :
-            this(version.Major, version.Minor, version.Build, version.Revision)
+            this(version.Major, version.Minor, Math.Max(0, version.Build), Math.Max(0, version.Revision))
         {}
 
         public VersionReader(int majorVersion, int minorVersion, int buildNumber, int revision)
@@ -378,10 +378,12 @@ namespace Evberen.XO.Utility.Conversion
                 // 02.26.21.Evberen-20060203-11.65.09 = 22621
                 // 02.26.21.Evberen-20060203-11.65.09 = 22621
 
-                int fwmaj = Int32.Parse(version.Substring(4, 2));
-                int fwmin = Int32.Parse(version.Substring(7, 2));
+                int fwmaj = Int32.Parse(version.Substring(0, 2));
+                int fwmin = Int32.Parse(version.Substring(3, 2));
+                int fwrev = Int32.Parse(version.Substring(6, 2));
 
-                return (fwmaj * 100) + fwmin;
+                return (fwmaj * 10000) + (fwmin * 100) + fwrev;
+
             }
             catch (Exception e)
             {

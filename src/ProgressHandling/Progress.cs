@@ -371,8 +371,7 @@ namespace Evberen.XO.Utility.ProgressHandling
             nowTime = GetTickCount();
 
             // Example: 5000 ms elapsed with milliseconds=1000 gives tempDiv 5; a position of 250
-            // gives a rate of 50 per second. The integer division drops partial periods, so 5999
-            // ms still counts as 5.
+            // gives a rate of 50 per second. Partial periods count, so 5999 ms gives 5.999.
             long tt = ElapsedMilliseconds;
             // Less than one full period elapsed returns 0, which also keeps tempDiv from being
             // zero.
@@ -381,9 +380,10 @@ namespace Evberen.XO.Utility.ProgressHandling
 
             long cp = currentPosition;
 
-            long tempDiv = 0;
+            double tempDiv = 0;
 
-            tempDiv = tt / milliseconds;
+            tempDiv = (double)tt / milliseconds;
+
 
             result = (double)cp / (double)tempDiv;
 

@@ -34,12 +34,14 @@ namespace Evberen.XO.Utility.Versioning
         throw new ArgumentNullException("version");
 
       // Revision packs patch and hotfix as decimal digits, for example 23 gives patch 2 and hotfix
-      // 3, and 105 gives 10 and 5. An unset Revision is -1, which gives patch 0 and hotfix -1.
-      int patch = version.Revision / 10;
-      int hotfix = version.Revision % 10;
+      // 3, and 105 gives 10 and 5. An unset Build or Revision is -1 and counts as 0.
+      int revision = Math.Max(0, version.Revision);
+      int patch = revision / 10;
+      int hotfix = revision % 10;
 
       // Always produces a Release with number 0.
-      return new SoftwareVersion(version.Major, version.Minor, version.Build, patch, hotfix, ReleaseType.Release, 0);
+      return new SoftwareVersion(version.Major, version.Minor, Math.Max(0, version.Build), patch, hotfix, ReleaseType.Release, 0);
+
     }
 
     /// <summary>

@@ -37,7 +37,7 @@ namespace Evberen.XO.Utility.Versioning
         /// 9            Patch, Optional
         /// 12           Hotfix, Optional
         /// </summary>
-        private static readonly Regex VersionRegex = new Regex(@"((\d+).(\d+)){1}\s?((SP)(\d+))?\s?((Patch)\s?(\d+))?\s?((HF)(\d))?", RegexOptions.Compiled);
+        private static readonly Regex VersionRegex = new Regex(@"((\d+)\.(\d+)){1}\s?((SP)(\d+))?\s?((Patch)\s?(\d+))?\s?((HF)(\d+))?", RegexOptions.Compiled);
 
         /// <summary>
         /// Error message for when a number passed in is less than zero
@@ -295,8 +295,9 @@ namespace Evberen.XO.Utility.Versioning
         /// </returns>
         public object Clone()
         {
-            // Goes through the public constructor, so a non-Release copy of an instance holding a
-            // release number below 1 gets 1 and then no longer equals its source.
+            // Goes through the public constructor; every instance already meets its rules, so the
+            // copy equals its source.
+
             return new SoftwareVersion(this.Major, this.Minor, this.ServicePack, this.Patch, this.Hotfix, this.ReleaseType, this.ReleaseNumber);
         }
 
@@ -413,16 +414,17 @@ namespace Evberen.XO.Utility.Versioning
                 throw new ArgumentNullException("input");
             }
 
-            // The match is not checked. With no match, or no leading "n.n", each group fails and
-            // every field becomes 0, so any text without digits parses as 0.0. Match can also
-            // start part way into the string, and the unescaped dot matches any character, so
-            // "3-2" parses as 3.2.
+            // Text without an "n.n" throws. Match can start part way into the string.
             Match match = VersionRegex.Match(input);
+            if (!match.Success)
+            {
+                throw new FormatException(String.Format("'{0}' does not contain a version number.", input));
+            }
             // Group numbers count opening brackets in VersionRegex: 2 and 3 for Major and Minor, 6
             // for SP, 9 for Patch, 12 for HF. Changing the pattern shifts these offsets.
             const int matchIndex = 2;
-            // The private constructor skips the range checks and the rule that a non-Release stage
-            // has a number of at least 1, so the release number is stored as passed.
+            // The private constructor skips the range checks; as in the public one, a non-Release
+            // stage has a number of at least 1.
             SoftwareVersion version = new SoftwareVersion();
             version.Major = ParseRegexMatch(match, matchIndex);
             version.Minor = ParseRegexMatch(match, matchIndex + 1);
@@ -430,7 +432,7 @@ namespace Evberen.XO.Utility.Versioning
             version.Patch = ParseRegexMatch(match, matchIndex + 7);
             version.Hotfix = ParseRegexMatch(match, matchIndex + 10);
             version.ReleaseType = releaseType;
-            version.ReleaseNumber = releaseNumber;
+            version.ReleaseNumber = releaseType == ReleaseType.Release ? releaseNumber : Math.Max(1, releaseNumber);
 
             return version;
         }
@@ -449,8 +451,8 @@ namespace Evberen.XO.Utility.Versioning
                 return 0;
             }
 
-            // A long digit run that does not fit in an int throws OverflowException. The hotfix
-            // group takes only one digit, so "HF12" gives hotfix 1.
+            // A long digit run that does not fit in an int throws OverflowException.
+
             return int.Parse(match.Groups[index].Value);
         }
 

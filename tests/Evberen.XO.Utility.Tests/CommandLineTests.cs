@@ -69,7 +69,8 @@ namespace Evberen.XO.Utility.Tests
         public void RegisteredCommandRunsWithItsArguments()
         {
             RecordingCommand export = new RecordingCommand("export", "out", "quiet", "missing");
-            RecordingCommand import = new RecordingCommand("import");
+            RecordingCommand import = new RecordingCommand("import", null);
+
             CommandLineManager manager = new CommandLineManager(new CommandLineParser(new[] { "-Export", "-out", "a.txt", "-quiet", "-import" }));
             manager.AddCommandRange(new IBatchCommand[] { import, export });
 

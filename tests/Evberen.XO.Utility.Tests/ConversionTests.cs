@@ -127,6 +127,11 @@ namespace Evberen.XO.Utility.Tests
             Assert.Throws<FormatException>(() => new VersionReader("1.2.3.4.5"));
             Assert.Throws<FormatException>(() => new VersionReader("V1.x"));
             Assert.Throws<ArgumentException>(() => firmware.Compare("2.11"));
+            Assert.Equal(new Version(2, 11, 0, 0), new VersionReader(new Version(2, 11)).Version);
+#pragma warning disable 618
+            Assert.Equal(22621, VersionReader.ParseFirmwareVersionToInt("02.26.21.Evberen-20060203-11.65.09"));
+#pragma warning restore 618
+
         }
 
         [Fact]

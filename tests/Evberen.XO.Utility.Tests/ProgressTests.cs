@@ -24,17 +24,18 @@ namespace Evberen.XO.Utility.Tests
             Assert.Equal("00:00:00", progress.FormatLeftTime());
             Assert.False(progress.IsValid);
 
-            Thread.Sleep(1100);
+            Thread.Sleep(1900);
 
             Assert.True(progress.IsValid);
-            Assert.Equal(20, progress.RatePerSecond);
+            Assert.Equal(10, progress.RatePerSecond);
             Assert.Equal(0, progress.RatePerMinute);
-            Assert.Equal(9, progress.LeftSeconds);
-            Assert.Equal("00:00:09", progress.FormatLeftTime());
+            Assert.Equal(19, progress.LeftSeconds);
+            Assert.Equal("00:00:19", progress.FormatLeftTime());
             Assert.Equal("00:00:01", progress.FormatElapsedTime());
             Assert.True(progress.SetCurrentPosition(200));
             Assert.Equal(50, progress.PercentElapsed);
-            Assert.Equal(100, progress.RatePerSecond);
+            Assert.InRange(progress.RatePerSecond, 50, 53);
+
         }
 
         [Fact]
