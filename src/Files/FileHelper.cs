@@ -188,9 +188,13 @@ namespace Evberen.XO.Utility.Files
 				return defaultPath;
 			}
 
+			// A trailing separator would leave no name part, so it is dropped first.
+			defaultPath = defaultPath.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+
 			// GetFileNameWithoutExtension drops any text after the last dot, so "data.v2" yields
 			// candidates "data_0", "data_1" and so on.
 			string filename		= Path.GetFileNameWithoutExtension(defaultPath);
+
 			string path			= Path.GetDirectoryName(defaultPath);
 
 			string newPath = Path.Combine(

@@ -64,6 +64,7 @@ namespace Evberen.XO.Utility.Tests
             Assert.Equal(Path.Combine(directory, "log_1.txt"), FileHelper.GetNextFilename(log));
             Assert.Equal(Path.Combine(directory, "free.txt"), FileHelper.GetNextFilename(Path.Combine(directory, "free.txt")));
             Assert.Equal(Path.Combine(directory, "data_0"), FileHelper.GetNextDirectoryname(Path.Combine(directory, "data")));
+            Assert.Equal(Path.Combine(directory, "data_0"), FileHelper.GetNextDirectoryname(Path.Combine(directory, "data") + Path.DirectorySeparatorChar));
         }
 
         [Fact]
@@ -172,8 +173,13 @@ namespace Evberen.XO.Utility.Tests
             EvberenXmlDocument document = new EvberenXmlDocument("kept");
             string path = Write("broken.xml", "<root>");
 
-            Assert.ThrowsAny<XmlException>(() => document.Load(path));
+            XmlException exception = Assert.ThrowsAny<XmlException>(() => document.Load(path));
             Assert.Equal("kept", document.RootNodeName);
+            Assert.Contains("System.Xml.XmlDocument.Load", exception.StackTrace);
+            File.WriteAllText(path, "<root/>");
+            EvberenXmlDocument other = new EvberenXmlDocument();
+            System.Threading.Tasks.Task.Run(() => other.Load(path)).Wait();
+            Assert.Equal("root", other.RootNodeName);
         }
 
         [Fact]
@@ -193,8 +199,11 @@ namespace Evberen.XO.Utility.Tests
             Assert.Equal("default", XmlHelper.GetValue(null, "default"));
             Assert.Equal("y", XmlHelper.GetAttribute(node, "name", null));
             Assert.Equal("none", XmlHelper.GetAttribute(null, "name", "none"));
-            Assert.Null(XmlHelper.GetOrCreateNodeElement(new XmlDocument(), "/root"));
+            Assert.Equal("root", XmlHelper.GetOrCreateNodeElement(new XmlDocument(), "/root/").Name);
             Assert.Equal("a &lt; b &amp; c", XmlHelper.ConvertText2Xml("a < b & c"));
+
+            System.Threading.Tasks.Parallel.For(0, 20000, i => Assert.Equal("&lt;" + i, XmlHelper.ConvertText2Xml("<" + i)));
+
         }
     }
 }

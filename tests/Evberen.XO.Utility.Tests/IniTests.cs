@@ -51,18 +51,20 @@ namespace Evberen.XO.Utility.Tests
 
             Assert.Equal("Automatik", ini.GetEnum("Mode", 2));
             Assert.Null(ini.GetEnum("Mode", 3));
+
         }
 
         [Fact]
         public void GsdHashReadsHashSectionsAndUnquotesValues()
         {
-            string path = Write("a.gsd", "#Profibus_DP\nVendor_Name = \"Evberen \"x\"\"\n;Ident=1\nIdent_Number=0x0815\n");
+            string path = Write("a.gsd", "#Profibus_DP\nVendor_Name = \"Evberen \"x\"\"\n;Ident=1\nIdent_Number=0x0815\nQuote=\"\n");
 
             GsdHash gsd = new GsdHash(path);
 
             Assert.Equal("Evberen \"x\"", gsd.ReadValue("PROFIBUS_DP", "Vendor_Name"));
             Assert.Equal("0x0815", gsd.ReadValue("Profibus_DP", "ident_number"));
             Assert.Null(gsd.ReadValue("Profibus_DP", "Ident"));
+            Assert.Equal("\"", gsd.ReadValue("Profibus_DP", "Quote"));
         }
 
         [Fact]
@@ -160,6 +162,8 @@ namespace Evberen.XO.Utility.Tests
             Assert.True(ini.NameIdPathIsPossible("/Axis/Cam"));
             Assert.False(ini.NameIdPathIsPossible("/Cam"));
             Assert.Equal(new object[] { "Cam" }, ini.GetAutoCreateObjectIds("/Axis").ToArray());
+            Assert.Empty(new OvIni(Write("empty.ini", "[Objects]\nCount=0\n")).GetAutoCreateObjectIds("/Axis"));
+
         }
 
         [Fact]

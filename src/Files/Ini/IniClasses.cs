@@ -134,8 +134,8 @@ namespace Evberen.XO.Utility.Files.Ini {
 			// update in memory
 			string keyPath = "[" + section.ToUpper() + "]" + key.ToUpper();
 			
-			// Memory is updated before disk; the disk write needs iniFilename, which is null for
-			// an instance built from a stream.
+			// Memory is updated before disk; an instance built from a stream has no file, so it
+			// keeps the value in memory only.
 			if (keys.ContainsKey(keyPath)) {
 				keys[keyPath] = newValue;
 			} else {
@@ -143,8 +143,10 @@ namespace Evberen.XO.Utility.Files.Ini {
 			}
 
 			// update disk
-			IniFile f = new IniFile(iniFilename);
-			f.WriteValue(section, key, newValue);
+			if (iniFilename != null) {
+				IniFile f = new IniFile(iniFilename);
+				f.WriteValue(section, key, newValue);
+			}
 		}
 		//-----------------------------------------------------------------------*/
 
@@ -299,7 +301,8 @@ namespace Evberen.XO.Utility.Files.Ini {
 							string valueStr = textLine.Substring(equalSignPos + 1).Trim();
 
 							// One pair of enclosing double quotes is removed; inner quotes stay.
-							if (valueStr.StartsWith("\"") && valueStr.EndsWith("\"")) {
+							if (valueStr.Length >= 2 && valueStr.StartsWith("\"") && valueStr.EndsWith("\"")) {
+
 								valueStr = valueStr.Substring(1, valueStr.Length - 2);
 							}
 							

@@ -36,13 +36,14 @@ namespace Evberen.XO.Utility.Files.Ini
 		}
 		/// <summary>
 		/// Rebuilds the TypeCode lookup from the "Objects" list. Two objects with the same TypeCode
-		/// make Hashtable.Add throw. If Count is 0 or less, GetObjectIds returns null, and
-		/// ids.Length then throws.
+		/// make Hashtable.Add throw. If Count is 0 or less, GetObjectIds returns null and the
+		/// lookup stays empty.
 		/// </summary>
 		public void Init()
 		{
 			typeCodes.Clear();
 			string[] ids=GetObjectIds();
+			if(ids==null) return;
 			for(int i=0;i<ids.Length;i++)
 			{
 				string to=ReadValue(GetFormatedSelectionObject(ids[i]),"TypeCode");
@@ -243,6 +244,8 @@ namespace Evberen.XO.Utility.Files.Ini
 		{
 			ArrayList l=new ArrayList();
 			string[] ids=GetObjectIds();
+			if(ids==null) return l;
+
 			foreach(string oid in ids)
 			{
 				if(GetAutoCreate(oid)&&NameIdPathIsPossible(namedIdPath+"/"+oid))

@@ -215,22 +215,30 @@ namespace Evberen.XO.Utility.Files.Xml
 
 			Mutex mutex = new Mutex(false, GetLoadSaveMutexName(filename));
 
-			// If the mutex cannot be acquired within 10 seconds, Load returns without loading and
-			// without reporting an error.
+			// If the mutex cannot be acquired within 10 seconds, Load throws a TimeoutException
+			// without loading.
 			if ( mutex.WaitOne(LoadSaveTimeout, true) )
 			{
 				try
 				{
 					base.Load(filename);
-					mutex.ReleaseMutex();
-					mutex.Close();
 				}
-				catch ( Exception exception )
+				catch ( Exception )
 				{
 					this.InnerXml = recentXml;
 
-					throw exception;
+					throw;
 				}
+				finally
+				{
+					mutex.ReleaseMutex();
+					mutex.Close();
+				}
+			}
+			else
+			{
+				mutex.Close();
+				throw new TimeoutException("The file " + filename + " is locked by another load or save.");
 			}
 		}
 
@@ -242,16 +250,27 @@ namespace Evberen.XO.Utility.Files.Xml
 		{
 			Mutex mutex = new Mutex(false, GetLoadSaveMutexName(filename));
 
-			// As with Load, a timeout skips the save silently, and an exception from base.Save
-			// leaves the mutex held by this thread.
+			// As with Load, a timeout throws a TimeoutException; the mutex is released even when
+			// base.Save throws.
 			if ( mutex.WaitOne(LoadSaveTimeout, true) )
 			{
-				base.Save(filename);
-				mutex.ReleaseMutex();
+				try
+				{
+					base.Save(filename);
+				}
+				finally
+				{
+					mutex.ReleaseMutex();
+					mutex.Close();
+				}
+			}
+			else
+			{
 				mutex.Close();
-				
+				throw new TimeoutException("The file " + filename + " is locked by another load or save.");
 			}
 		}
+
 
 		/// <summary>
 		/// Gets/sets the last updated property.

@@ -49,13 +49,10 @@ namespace Evberen.XO.Utility.Files.Xml
 
         public static string ConvertText2Xml(string text)
         {
-            if (convertNode == null)
-            {
-                convertNode = xmlConvertDoc.CreateElement("tempNode");
-            }
+            XmlNode convertNode = new XmlDocument().CreateElement("tempNode");
 
             // Setting InnerText escapes markup characters, and InnerXml then returns the escaped
-            // form. The shared static node means concurrent calls can overwrite each other's text.
+            // form. Each call has its own node, so concurrent calls keep their own text.
             convertNode.InnerText = text;
             return convertNode.InnerXml;
         }
@@ -75,6 +72,11 @@ namespace Evberen.XO.Utility.Files.Xml
                     // remove it!
                     xPath = xPath.Remove(xPath.Length-1, 1);
                 }
+                // The document is the context node, so "/a/b" and "a/b" select the same nodes.
+                if (xPath.StartsWith("/") && !xPath.StartsWith("//"))
+                {
+                    xPath = xPath.Substring(1);
+                }
 
                 XmlNode xndResult;
                 xndResult = xmlDoc.SelectSingleNode(xPath);
@@ -85,7 +87,7 @@ namespace Evberen.XO.Utility.Files.Xml
                 // if we get here the path must be created
                 StringBuilder path = new StringBuilder(50);
 				// Builds the path one segment at a time and creates every segment that does not
-				// yet exist. Leading slashes give an empty first segment, and CreateElement
+				// yet exist. A leading "//" gives an empty first segment, and CreateElement
 				// rejects it; the catch then returns null.
 				string[] paths = xPath.Split('/');
 				int i;
@@ -169,8 +171,6 @@ namespace Evberen.XO.Utility.Files.Xml
             return defaultValue;
         }
         
-        private static XmlDocument xmlConvertDoc = new XmlDocument();
-        private static XmlNode convertNode = null;
 
 
     }
