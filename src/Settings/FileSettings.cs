@@ -45,9 +45,8 @@ namespace Evberen.XO.Utility.Settings
         {
             try
             {
-                // Names are inserted into the XPath unescaped, so a group or parameter containing
-                // an apostrophe makes SelectSingleNode throw an XPathException.
-                return xmlDoc.DocumentElement.SelectSingleNode("component[@name='" + group + "']");
+                // Names are quoted as XPath literals, so any text, apostrophes too, can be a name.
+                return xmlDoc.DocumentElement.SelectSingleNode("component[@name=" + NameLiteral(group) + "]");
             }
             catch (Exception ex)
             {
@@ -60,7 +59,7 @@ namespace Evberen.XO.Utility.Settings
             XmlNode groupNode = GetGroupNode(group);
             if (groupNode == null)
                 return null;
-            return groupNode.SelectSingleNode("parameter[@name='" + parameter + "']");
+            return groupNode.SelectSingleNode("parameter[@name=" + NameLiteral(parameter) + "]");
         }
 
         /// <summary>
@@ -72,7 +71,20 @@ namespace Evberen.XO.Utility.Settings
             XmlNode groupNode = GetGroupNode(group);
             if (groupNode == null)
                 return null;
-            return groupNode.SelectSingleNode("parameternode[@name='" + parameter + "']");
+            return groupNode.SelectSingleNode("parameternode[@name=" + NameLiteral(parameter) + "]");
+        }
+
+        /// <summary>
+        /// Quotes a name as an XPath string literal; a name holding both kinds of quote is joined
+        /// with concat.
+        /// </summary>
+        private static string NameLiteral(string name)
+        {
+            if (name.IndexOf('\'') < 0)
+                return "'" + name + "'";
+            if (name.IndexOf('"') < 0)
+                return "\"" + name + "\"";
+            return "concat('" + name.Replace("'", "',\"'\",'") + "')";
         }
 
         private System.Xml.XmlNode GetOrCreateGroupNode(string group)
@@ -95,7 +107,7 @@ namespace Evberen.XO.Utility.Settings
         {
             XmlNode groupNode = GetOrCreateGroupNode(group);
             XmlNode parameterNode = groupNode.SelectSingleNode(parameterNodeName +
-                "[@name='" + parameter + "']");
+                "[@name=" + NameLiteral(parameter) + "]");
             if (parameterNode == null)
             {
                 parameterNode = xmlDoc.CreateElement(parameterNodeName);
@@ -405,6 +417,8 @@ namespace Evberen.XO.Utility.Settings
                 {
                     fileWatchInitTimer.Dispose();
                     fileWatcher.Dispose();
+                    // Lets a later start create and configure a new watcher.
+                    fileChangesWatchedInit = false;
                 }
                 fileChangesWatched = value;
             }
@@ -462,6 +476,8 @@ namespace Evberen.XO.Utility.Settings
 
         public void Dispose()
         {
+            // Stops and releases a running watch and its timer.
+            WatchFileChanges = false;
         }
 
         #endregion
@@ -507,19 +523,20 @@ namespace Evberen.XO.Utility.Settings
                     return;
                 }
 
-                fileWatcher.Path = System.IO.Path.GetDirectoryName(this.path);
+                // The full path gives a file name without a directory part the current one.
+                fileWatcher.Path = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(this.path));
                 fileWatcher.Filter = System.IO.Path.GetFileName(this.path);
-                // LastAccess is included, so plain reads of the file may raise SettingsFileChanged
-                // as well.
-                fileWatcher.NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.LastAccess;
+                // Only writes count as changes; plain reads of the file raise nothing.
+                fileWatcher.NotifyFilter = NotifyFilters.LastWrite;
                 fileWatcher.Changed += new FileSystemEventHandler(fileWatcher_Changed);
                 fileWatcher.EnableRaisingEvents = true;
                 fileChangesWatchedInit = true;
             }
             catch
             {
-                // If configuring fails, for example because the path has no directory part, retry
+                // If configuring fails, for example because the folder is not accessible, retry
                 // every 5 seconds.
+
                 fileWatchInitTimer.Interval = 5000;
                 fileWatchInitTimer.Enabled = true;
             }

@@ -105,8 +105,8 @@ namespace Evberen.XO.Utility.Settings
         /// <returns></returns>
         public string GetNextName(string directory)
         {
-            // Replacement order matters little because the placeholders do not overlap, but the
-            // date and time are read with two separate Now calls and may cross a second boundary.
+            // Replacement order matters little because the placeholders do not overlap; the date
+            // and time come from one reading of the clock.
             string result = definition;
 
             //Username, Machinename, and hardware information
@@ -116,9 +116,10 @@ namespace Evberen.XO.Utility.Settings
             result = ReplaceControllerTypeAndVersion(result);
 
             //date and time
-            string date = DateTime.Now.ToString("yyyy-MM-dd");
+            DateTime now = DateTime.Now;
+            string date = now.ToString("yyyy-MM-dd");
             result = result.Replace("<date>", date);
-            string time = DateTime.Now.ToString("HH-mm-ss");
+            string time = now.ToString("HH-mm-ss");
             result = result.Replace("<time>", time);
 
             //counter, could be time consuming for long counts
@@ -141,7 +142,8 @@ namespace Evberen.XO.Utility.Settings
             }
             else
             {
-                return result; //we don't have counter
+                return ReplaceNotAllowedFileSign(result, "x"); //we don't have counter
+
             }
         }
     }

@@ -116,39 +116,60 @@ namespace Evberen.XO.Utility.Settings
             string parentPath = mainPath.Substring(0, idx);
             string key = mainPath.Substring(idx + 1);
 
-            // OpenSubKey returns null when the parent does not exist, which makes the next line
-            // throw.
-            RegistryKey registryKey = this.registryKey.OpenSubKey(parentPath, true);
+            // Without the parent there is nothing to delete.
+            using (RegistryKey registryKey = this.registryKey.OpenSubKey(parentPath, true))
+            {
+                if (registryKey == null)
+                {
+                    return;
+                }
 
-            registryKey.DeleteSubKeyTree(key);
+                registryKey.DeleteSubKeyTree(key);
+            }
         }
 
         /// <summary>Delete all subkeys of this path</summary>
         public void DeleteSubKeys()
         {
-            RegistryKey pathKey = this.registryKey.OpenSubKey(mainPath, true);
-            string []subkeys =  pathKey.GetSubKeyNames();
-
-            foreach (string subkey in subkeys)
+            using (RegistryKey pathKey = this.registryKey.OpenSubKey(mainPath, true))
             {
-                pathKey.DeleteSubKeyTree(subkey);
+                // A missing main key has no subkeys to delete.
+                if (pathKey == null)
+                {
+                    return;
+                }
+
+                string []subkeys =  pathKey.GetSubKeyNames();
+
+                foreach (string subkey in subkeys)
+                {
+                    pathKey.DeleteSubKeyTree(subkey);
+                }
             }
         }
 
         public void DeleteSubKeys(string subPath)
         {
-            RegistryKey pathKey = this.registryKey.OpenSubKey(mainPath, true);
-            pathKey.DeleteSubKeyTree(subPath);
+            using (RegistryKey pathKey = this.registryKey.OpenSubKey(mainPath, true))
+            {
+                if (pathKey == null)
+                {
+                    return;
+                }
+
+                pathKey.DeleteSubKeyTree(subPath);
+            }
         }
 
         public void DeleteValue( string subPath, string name )
         {
-            // CreateSubKey creates the path if it is missing, so deleting a value can leave a new
-            // empty key behind.
-            RegistryKey pathKey = registryKey.CreateSubKey(GetFullPath(subPath));
-            if (pathKey.GetValue(name) != null)
+            // A missing path holds no value, so nothing is created or deleted.
+            using (RegistryKey pathKey = registryKey.OpenSubKey(GetFullPath(subPath), true))
             {
-                pathKey.DeleteValue(name);
+                if (pathKey != null && pathKey.GetValue(name) != null)
+                {
+                    pathKey.DeleteValue(name);
+                }
             }
         }
 
@@ -170,15 +191,24 @@ namespace Evberen.XO.Utility.Settings
                 RegistryKey tempKey = this.registryKey;
                 for (int i = 0; i < fullPaths.Length; i++)
                 {
+                    RegistryKey parentKey = tempKey;
                     tempKey = tempKey.CreateSubKey(fullPaths[i]);
+                    // Each intermediate key is closed once its child is open; the base key stays.
+                    if (parentKey != this.registryKey)
+                    {
+                        parentKey.Close();
+                    }
                 }
-                tempKey.SetValue(name, value);
+                using (tempKey)
+                {
+                    tempKey.SetValue(name, value);
+                }
                 return true;
             }
             catch
             {
             }
-            // Any failure, such as missing write access, is reported only as false.
+            // Any failure, such as missing write access, is reported as false.
             return false;
         }
 
@@ -191,14 +221,16 @@ namespace Evberen.XO.Utility.Settings
         {
             try
             {
-                RegistryKey pathKey = registryKey.OpenSubKey(GetFullPath(subPath));
-
-                if (pathKey == null)
+                using (RegistryKey pathKey = registryKey.OpenSubKey(GetFullPath(subPath)))
                 {
-                    return defaultValue;
+                    if (pathKey == null)
+                    {
+                        return defaultValue;
+                    }
+
+                    return pathKey.GetValue(name, defaultValue);
                 }
 
-                return pathKey.GetValue(name, defaultValue);
             }
             catch
             {

@@ -48,8 +48,13 @@ namespace Evberen.XO.Utility.Settings
 
         public void Set(string group, string parameter, string parValue)
         {
-            registry.SetValue(group, parameter, parValue);
+            // A value that cannot be written, e.g. without write access, is reported, not lost.
+            if (!registry.SetValue(group, parameter, parValue))
+            {
+                throw new System.InvalidOperationException("The registry value " + group + "\\" + parameter + " under " + path + " could not be written.");
+            }
         }
+
 
         public void Set(string group, string parameter, int parValue)
         {

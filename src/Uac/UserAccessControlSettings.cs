@@ -13,15 +13,18 @@ namespace Evberen.XO.Utility.Uac
         public static void AssertUacSettingsNotSetToNeverNotify()
         {
             string path = "SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Policies\\System";
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(path, false);
-
-            // Key does not exist, nothing to check
-            if (key == null)
+            object val;
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(path, false))
             {
-                return;
+                // Key does not exist, nothing to check
+                if (key == null)
+                {
+                    return;
+                }
+
+                val = key.GetValue("EnableLUA", null);
             }
 
-            object val = key.GetValue("EnableLUA", null);
 
             // Key value does not exist, nothing to check
             if (val == null)

@@ -33,6 +33,7 @@ namespace Evberen.XO.Utility.Tests
             settings.Set("window", "width", 640);
             settings.Set("window", "empty", null);
             settings.Set("other", "gone", "x");
+            settings.Set("it's", "say \"hi\", it's", "quoted");
             XmlDocument source = new XmlDocument();
             source.LoadXml("<list><entry>1</entry></list>");
             settings.SetNode("window", "title", source.DocumentElement);
@@ -43,6 +44,7 @@ namespace Evberen.XO.Utility.Tests
             loaded.Load();
 
             Assert.Equal("Main", loaded["window", "title"]);
+            Assert.Equal("quoted", loaded["it's", "say \"hi\", it's"]);
             Assert.Equal(640, loaded.Get("window", "width", 0));
             Assert.Equal(7, loaded.Get("window", "title", 7));
             Assert.Equal("", loaded.Get("window", "empty", "default"));
@@ -107,6 +109,33 @@ namespace Evberen.XO.Utility.Tests
             ManualResetEvent changed = new ManualResetEvent(false);
             settings.SettingsFileChanged += (sender, args) => changed.Set();
 
+            Assert.True(WatchSeesAChange(settings, path, changed));
+            Assert.True(WatchSeesAChange(settings, path, changed));
+            settings.WatchFileChanges = true;
+            Thread.Sleep(500);
+            settings.Dispose();
+
+            changed.Reset();
+            File.AppendAllText(path, " ");
+            Assert.False(changed.WaitOne(1000));
+
+            string relative = Guid.NewGuid().ToString("N") + ".xml";
+            FileSettings inCurrentDirectory = new FileSettings(relative);
+            inCurrentDirectory.Save();
+            inCurrentDirectory.SettingsFileChanged += (sender, args) => changed.Set();
+            try
+            {
+                Assert.True(WatchSeesAChange(inCurrentDirectory, relative, changed));
+            }
+            finally
+            {
+                File.Delete(relative);
+            }
+        }
+
+        private static bool WatchSeesAChange(FileSettings settings, string path, ManualResetEvent changed)
+        {
+            changed.Reset();
             settings.WatchFileChanges = true;
             bool seen = false;
             for (int i = 0; i < 50 && !seen; i++)
@@ -116,8 +145,7 @@ namespace Evberen.XO.Utility.Tests
                 seen = changed.WaitOne(100);
             }
             settings.WatchFileChanges = false;
-
-            Assert.True(seen);
+            return seen;
         }
 
         [Fact]
@@ -143,6 +171,11 @@ namespace Evberen.XO.Utility.Tests
             Assert.Empty(Win32Registry.CurrentUser.OpenSubKey(testKey).GetSubKeyNames());
             registry.Delete();
             Assert.Null(Win32Registry.CurrentUser.OpenSubKey(testKey));
+            registry.DeleteValue("c", "x");
+            registry.DeleteSubKeys();
+            registry.DeleteSubKeys("c");
+            new Registry(testKey + @"\a\b", Win32Registry.CurrentUser).Delete();
+            Assert.Null(Win32Registry.CurrentUser.OpenSubKey(testKey));
             Assert.Throws<ArgumentOutOfRangeException>(() => new Registry("Software", Win32Registry.CurrentUser).Delete());
         }
 
@@ -161,6 +194,8 @@ namespace Evberen.XO.Utility.Tests
             Assert.Equal(5, settings.Get("group", "size", 5));
             settings.Delete("group");
             Assert.Null(settings["group", "name"]);
+            RegistrySettings readOnly = new RegistrySettings(testKey, Win32Registry.CurrentUser.OpenSubKey("Software", false));
+            Assert.Throws<InvalidOperationException>(() => readOnly["group", "name"] = "n");
         }
 
         [Fact]
@@ -254,6 +289,8 @@ namespace Evberen.XO.Utility.Tests
             Assert.Matches(@"^Unknown-Unknown-\d{4}-\d{2}-\d{2}-\d{2}-\d{2}-\d{2}$", plain);
             Assert.Equal("axbxc", new FilenameCreator("").ReplaceNotAllowedFileSign("a:b?c", "x"));
             Assert.Equal("ax1.log", new FilenameCreator("a/<counter>.log").GetNextName(directory));
+            Assert.Equal("axb.log", new FilenameCreator("a:b.log").GetNextName(directory));
+
         }
 
         [Fact]
