@@ -176,8 +176,11 @@ namespace Evberen.XO.Utility.Help
 					}
 					if (fileName != null && a != null)
 					{
-						Stream stream = a.GetManifestResourceStream(fileName);
-						xmldoc.Load(stream);
+						using (Stream stream = a.GetManifestResourceStream(fileName))
+						{
+							xmldoc.Load(stream);
+						}
+
 						xmldocLoaded = true;
 					}
 				}

@@ -38,49 +38,54 @@ namespace Evberen.XO.Utility.Help
                 }
 
                 // Prepare search in registry
-                RegistryKey installAspect = Registry.LocalMachine.OpenSubKey("Software\\JaldeMex\\PacDrive3 OnlineHelp");
-                if (installAspect == null)
+                // Both registry keys are closed on every return.
+                using (RegistryKey installAspect = Registry.LocalMachine.OpenSubKey("Software\\JaldeMex\\PacDrive3 OnlineHelp"))
                 {
-                    return null;
-                }
+                    if (installAspect == null)
+                    {
+                        return null;
+                    }
 
-                string installDirPath = installAspect.GetValue("InstallDir") as string;
-                if (installDirPath == null)
-                {
-                    return null;
-                }
+                    string installDirPath = installAspect.GetValue("InstallDir") as string;
+                    if (installDirPath == null)
+                    {
+                        return null;
+                    }
 
-                string version = ConfigurationManager.AppSettings["OnlineHelpVersion"];
-                if (version == null)
-                {
-                    return null;
-                }
+                    string version = ConfigurationManager.AppSettings["OnlineHelpVersion"];
+                    if (version == null)
+                    {
+                        return null;
+                    }
 
-                RegistryKey versionAspect = installAspect.OpenSubKey(version);
-                if (versionAspect == null)
-                {
-                    return null;
-                }
+                    using (RegistryKey versionAspect = installAspect.OpenSubKey(version))
+                    {
+                        if (versionAspect == null)
+                        {
+                            return null;
+                        }
 
-                string entryChmAspect = ConfigurationManager.AppSettings["EntryCHM"];
-                if (entryChmAspect == null)
-                {
-                    return null;
-                }
+                        string entryChmAspect = ConfigurationManager.AppSettings["EntryCHM"];
+                        if (entryChmAspect == null)
+                        {
+                            return null;
+                        }
 
-                string entryChmPath = versionAspect.GetValue(entryChmAspect) as string;
-                if (entryChmPath == null)
-                {
-                    return null;
-                }
+                        string entryChmPath = versionAspect.GetValue(entryChmAspect) as string;
+                        if (entryChmPath == null)
+                        {
+                            return null;
+                        }
 
-                string languageCode = Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName;
-                // The result has the form <InstallDir>\<version>\<two-letter language>\<entry
-                // file>. It is not checked for existence.
-                string onlineHelpFilePath = Path.Combine(installDirPath, version);
-                onlineHelpFilePath = Path.Combine(onlineHelpFilePath, languageCode);
-                onlineHelpFilePath = Path.Combine(onlineHelpFilePath, entryChmPath);
-                return onlineHelpFilePath;
+                        string languageCode = Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName;
+                        // The result has the form <InstallDir>\<version>\<two-letter language>\<entry
+                        // file>. It is not checked for existence.
+                        string onlineHelpFilePath = Path.Combine(installDirPath, version);
+                        onlineHelpFilePath = Path.Combine(onlineHelpFilePath, languageCode);
+                        onlineHelpFilePath = Path.Combine(onlineHelpFilePath, entryChmPath);
+                        return onlineHelpFilePath;
+                    }
+                }
             }
         }
     }

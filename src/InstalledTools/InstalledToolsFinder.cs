@@ -23,7 +23,7 @@ namespace Evberen.XO.Utility.InstalledTools
 
         private readonly string LicenseManagerSubDir = "JaldeMexLicenseManager";
         private readonly string ATVFirmwareLoaderToolSubDir = "ATV-IMC";
-        private readonly string ATVFirmwareLoaderToolNamePattern = "ATVIMC_Firmware_Loader_.*.exe";
+        private readonly string ATVFirmwareLoaderToolNamePattern = @"ATVIMC_Firmware_Loader_.*\.exe$";
         private readonly string ExecLoaderWizardUSBToolSubPath = @"Exec Loader\ExecLoaderWizardUsb.exe";
         private readonly string ExecLoaderWizardSerialToolSubPath = @"Exec Loader Serial\ExecLoaderWizardSerial.exe";
         private readonly string VijeoDesignerRuntimeInstallerToolName = "RuntimeLoader.exe";
@@ -202,8 +202,12 @@ namespace Evberen.XO.Utility.InstalledTools
         {
             var installedTools = new List<InstalledTool>();
 
-            // This assumes the install directory is set. A null directory makes Path.Combine
-            // throw.
+            // Returns an empty list when no install directory could be determined.
+            if (this.soMachineSoftwareInstallDirectory == null)
+            {
+                return installedTools;
+            }
+
             string toolsDirectory = Path.Combine(this.soMachineSoftwareInstallDirectory, "Tools");
             string configurationManagerPath = Path.Combine(toolsDirectory, "ConfigurationManager", this.SoftwareConfigurationToolName);
 
@@ -245,9 +249,9 @@ namespace Evberen.XO.Utility.InstalledTools
                 else
                 {
                     // "..\\" is left unresolved inside the path. File.Exists normalizes it to the
-                    // parent directory.
-                    programFilesDirectory = Path.Combine(this.soMachineSoftwareInstallDirectory, "..\\");
-                    licenseManagerPath = Path.Combine(programFilesDirectory, this.LicenseManagerSubDir, this.LicenseManagerToolName);
+                    // parent directory. Without an install directory this probe is skipped.
+                    programFilesDirectory = this.soMachineSoftwareInstallDirectory == null ? null : Path.Combine(this.soMachineSoftwareInstallDirectory, "..\\");
+                    licenseManagerPath = programFilesDirectory == null ? null : Path.Combine(programFilesDirectory, this.LicenseManagerSubDir, this.LicenseManagerToolName);
                     if (File.Exists(licenseManagerPath))
                     {
                         installedTools.Add(new InstalledTool(licenseManagerPath, StringResource.LicenseManager, ToolCategory.LicenseManagementTool));
@@ -316,7 +320,10 @@ namespace Evberen.XO.Utility.InstalledTools
                     if (vijeoDesignerVersionKey != null)
                     {
                         // A missing Install key or WBPATH value throws, and the path stays empty.
-                        str = vijeoDesignerVersionKey.OpenSubKey("Install").GetValue("WBPATH").ToString();
+                        using (RegistryKey installKey = vijeoDesignerVersionKey.OpenSubKey("Install"))
+                        {
+                            str = installKey.GetValue("WBPATH").ToString();
+                        }
                     }
                 }
             }
@@ -512,7 +519,10 @@ namespace Evberen.XO.Utility.InstalledTools
             string atvWizardFirmwareLoaderPath = legacyServiceToolsDirectory == null ? null : this.SearchFileInDirectory(Path.Combine(legacyServiceToolsDirectory, this.ATVFirmwareLoaderToolSubDir), this.ATVFirmwareLoaderToolNamePattern);
             string execLoaderWizardUSBPath = legacyServiceToolsDirectory == null ? null : Path.Combine(legacyServiceToolsDirectory, this.ExecLoaderWizardUSBToolSubPath);
             string execLoaderWizardSerialPath = legacyServiceToolsDirectory == null ? null : Path.Combine(legacyServiceToolsDirectory, this.ExecLoaderWizardSerialToolSubPath);
-            string vijeoDesignerRuntimeInstallerPath = Path.Combine(this.GetPathOfVijeoFrameDirFromRegistry(), this.VijeoDesignerRuntimeInstallerToolName);
+            // Without the registry entry the directory is empty, and the installer is not looked for.
+            string vijeoFrameDirectory = this.GetPathOfVijeoFrameDirFromRegistry();
+            string vijeoDesignerRuntimeInstallerPath = vijeoFrameDirectory.Length == 0 ? null : Path.Combine(vijeoFrameDirectory, this.VijeoDesignerRuntimeInstallerToolName);
+
 
             if (atvWizardFirmwareLoaderPath != null && File.Exists(atvWizardFirmwareLoaderPath))
             {

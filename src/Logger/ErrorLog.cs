@@ -13,7 +13,7 @@ namespace Evberen.XO.Utility.Logger
     public sealed class ErrorLog
     {
         private static string strLogFilePath = "";
-        private static StreamWriter sw = null;
+        private static readonly object logFileLock = new object();
         private static string eventLogName = null;
         private static bool resetLogFileOnStart = true;
         private static bool writeToDebugConsole = true;
@@ -178,9 +178,11 @@ namespace Evberen.XO.Utility.Logger
                         EventLog.CreateEventSource(eventLogName, "Application");
                     }
 
-                    EventLog log = new EventLog();
-                    log.Source = eventLogName;
-                    log.WriteEntry(spool, EventLogEntryType.Error);
+                    using (EventLog log = new EventLog())
+                    {
+                        log.Source = eventLogName;
+                        log.WriteEntry(spool, EventLogEntryType.Error);
+                    }
                 }
                 else
                 {    //write in logfile
@@ -271,9 +273,13 @@ namespace Evberen.XO.Utility.Logger
 
             bool blnLogOk = true;
 
-            if (!WriteErrorLog(strPathName, objException, infoText))
+            // Each call has its own writer; concurrent calls take turns at the file.
+            lock (logFileLock)
             {
-                blnLogOk = false;
+                if (!WriteErrorLog(strPathName, objException, infoText))
+                {
+                    blnLogOk = false;
+                }
             }
 
             return blnLogOk;
@@ -289,6 +295,7 @@ namespace Evberen.XO.Utility.Logger
         private static bool WriteErrorLog(string strPathName, Exception objException, string infoText)
         {
             bool functionReturnValue = false;
+            StreamWriter sw = null;
             try
             {
                 sw = new StreamWriter(strPathName, true);
@@ -297,7 +304,8 @@ namespace Evberen.XO.Utility.Logger
                 if (objException != null)
                 {
                     sw.WriteLine("Source     : " + objException.Source);
-                    sw.WriteLine("Method     : " + objException.TargetSite.Name);
+                    // An exception that was never thrown has no target site.
+                    sw.WriteLine("Method     : " + (objException.TargetSite == null ? "" : objException.TargetSite.Name));
                 }
 
                 sw.WriteLine("Computer   : " + Dns.GetHostName());
@@ -346,8 +354,11 @@ namespace Evberen.XO.Utility.Logger
             }
             finally
             {
-                sw.Flush();
-                sw.Close();
+                if (sw != null)
+                {
+                    sw.Flush();
+                    sw.Close();
+                }
             }
 
             return functionReturnValue;
@@ -431,8 +442,14 @@ namespace Evberen.XO.Utility.Logger
         {
             try
             {
-                int lastBackSlash = strLogPath.Trim().LastIndexOf("\\");
+                int lastBackSlash = strLogPath.Trim().LastIndexOfAny(new char[] { '\\', '/' });
+                // A bare file name lies in the current directory, which exists.
+                if (lastBackSlash < 0)
+                {
+                    return true;
+                }
                 string strDirectory = strLogPath.Trim().Substring(0, lastBackSlash);
+
 
                 //Create the directory if it does not exist yet.
                 if (!Directory.Exists(strDirectory))

@@ -42,13 +42,13 @@ namespace Evberen.XO.Utility.Printing
                     {
                         if (instance == null)
                         {
-                            instance = new PrintManager();
+                            // Init runs before the instance is published, so no other thread sees
+                            // it uninitialized, and it runs once. The protected constructor does
+                            // nothing.
+                            PrintManager printManager = new PrintManager();
+                            printManager.Init();
+                            instance = printManager;
                         }
-                        // Init runs on every access that finds the instance null, which in
-                        // practice is the first one, so the entry assembly name is read once. It
-                        // must run after construction because the protected constructor does
-                        // nothing.
-                        instance.Init();
                     }
                 }
                 return instance;
@@ -110,25 +110,25 @@ namespace Evberen.XO.Utility.Printing
         {
             try
             {
-                Stream ist = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(name);
-                if (ist == null)
+                using (Stream ist = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(name))
                 {
-                    return false;
-                }
+                    if (ist == null)
+                    {
+                        return false;
+                    }
 
-                Directory.CreateDirectory(path);
-                // FileMode.Create overwrites an existing file, so each print starts from the
-                // template. On a throw here or in the copy loop, the streams opened before it stay
-                // open.
-                BinaryWriter ostr = new BinaryWriter(new FileStream(path + "\\" + filename, FileMode.Create));
-                int x;
-                while ((x = ist.ReadByte()) != -1)
-                {
-                    ostr.Write((byte)x);
+                    Directory.CreateDirectory(path);
+                    // FileMode.Create overwrites an existing file, so each print starts from the
+                    // template. Both streams are closed, also when a step throws.
+                    using (BinaryWriter ostr = new BinaryWriter(new FileStream(path + "\\" + filename, FileMode.Create)))
+                    {
+                        int x;
+                        while ((x = ist.ReadByte()) != -1)
+                        {
+                            ostr.Write((byte)x);
+                        }
+                    }
                 }
-
-                ostr.Close();
-                ist.Close();
 
                 return true;
             }
@@ -369,8 +369,12 @@ namespace Evberen.XO.Utility.Printing
                 string[] fileArray = Directory.GetDirectories(src);
                 foreach (string file in fileArray)
                 {
-                    CopyDirectory(file, dst + Path.GetFileName(file));
+                    if (!CopyDirectory(file, dst + Path.GetFileName(file)))
+                    {
+                        return false;
+                    }
                 }
+
 
                 fileArray = Directory.GetFiles(src);
                 foreach (string file in fileArray)

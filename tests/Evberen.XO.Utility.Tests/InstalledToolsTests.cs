@@ -113,5 +113,22 @@ namespace Evberen.XO.Utility.Tests
                 Registry.LocalMachine.DeleteSubKeyTree(vijeo);
             }
         }
+
+        [Fact]
+        public void CompanionFilesAndTheWorkingDirectoryHoldNoLegacyServiceTools()
+        {
+            string install = Path.Combine(directory, "Software");
+            Touch(Path.Combine("Software", "V4.3", "LogicBuilder", "Firmware", "Tools", "ATV-IMC", "ATVIMC_Firmware_Loader_2.exe.config"));
+            File.WriteAllText("RuntimeLoader.exe", "");
+            try
+            {
+                Assert.Empty(new InstalledToolsFinder(install, new Version(4, 3)).GetInstalledTools(ToolCategory.LegacyServiceTool));
+            }
+            finally
+            {
+                File.Delete("RuntimeLoader.exe");
+            }
+        }
+
     }
 }

@@ -66,7 +66,20 @@ namespace Evberen.XO.Utility.Tests
         }
 
         [Fact]
+        public void UnthrownExceptionsAreLoggedUnderAPlainPath()
+        {
+            string log = Path.Combine(directory, "plain", "tool.log");
+            ErrorLog.LogFilePath = log;
+            ErrorLog.LoggingEnabled = true;
+
+            Assert.True(ErrorLog.WriteError(new InvalidOperationException("never thrown"), "unthrown"));
+            Assert.Contains("Error      : [System.InvalidOperationException]never thrown", File.ReadAllLines(log));
+
+        }
+
+        [Fact]
         public void ErrorsGoToTheEventLog()
+
         {
             string previous = Environment.GetEnvironmentVariable("MONO_EVENTLOG_TYPE");
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + directory);

@@ -115,7 +115,14 @@ namespace Evberen.XO.Utility.Tests
             Assert.Contains("Only page of Tool&trade;", File.ReadAllText(Path.Combine(output, "index.html")));
             Assert.True(File.Exists(Path.Combine(output, "images", "own.css")));
             Assert.False(File.Exists(Path.Combine(output, "images", "logo_ol.gif")));
+            string blocked = Path.Combine(directory, "blocked");
+            Directory.CreateDirectory(blocked);
+            File.WriteAllText(Path.Combine(blocked, "images"), "");
+            manager.Print(manager.GetPrintablePages(), blocked);
+            Assert.Contains("<title>Tool&trade;</title>", File.ReadAllText(Path.Combine(blocked, "index.html")));
+
         }
+
 
         [Fact]
         public void ThePrintDialogPrintsTheChosenPages()
