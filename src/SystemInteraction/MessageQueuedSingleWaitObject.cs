@@ -17,10 +17,11 @@ namespace Evberen.XO.Utility.SystemInteraction
 
 		private struct MSG
 		{
-			public int hwnd;
+			// Handles and message parameters are pointer-sized, as in the native MSG.
+			public System.IntPtr hwnd;
 			public int message;
-			public int wParam;
-			public int lParam;
+			public System.IntPtr wParam;
+			public System.IntPtr lParam;
 			public int time;
 			public POINTAPI pt;
 		}
@@ -79,9 +80,8 @@ namespace Evberen.XO.Utility.SystemInteraction
 		/// </summary>
 		public static void WaitOne()
 		{
-			// isSet is cleared on entry, so a Set that arrives before WaitOne is lost.
-			isSet = false;
-
+			// A Set that arrived before WaitOne is kept, so the wait then returns at once; the
+			// signal is cleared when the wait ends.
 			if (ApplicationExtensions.MainWindow.Handle.ToInt32() > 0)
 			{
 				hwnd = ApplicationExtensions.MainWindow.Handle.ToInt32();
@@ -110,6 +110,9 @@ namespace Evberen.XO.Utility.SystemInteraction
 					System.Windows.Forms.Application.DoEvents();
 				}
 			}
+
+			isSet = false;
 		}
+
 	}
 }

@@ -11,27 +11,37 @@ namespace Evberen.XO.Utility.SystemInteraction
         /// <returns>If another process exists it returns that process, otherwise it returns null.</returns>
         public static System.Diagnostics.Process RunningInstance()
         {
-            System.Diagnostics.Process currentProcess = System.Diagnostics.Process.GetCurrentProcess();
-            System.Diagnostics.Process[] possibleMatchingProcesses;
-            try
+            using (System.Diagnostics.Process currentProcess = System.Diagnostics.Process.GetCurrentProcess())
             {
-                possibleMatchingProcesses = System.Diagnostics.Process.GetProcessesByName(currentProcess.ProcessName);
-                foreach (System.Diagnostics.Process possibleMatchingProcess in possibleMatchingProcesses)
+                System.Diagnostics.Process[] possibleMatchingProcesses;
+                try
                 {
-                    // Reading MainModule of another process can throw, for example across bitness
-                    // or access rights; the catch below then returns null for the whole search,
-                    // not only for that process.
-                    if ((possibleMatchingProcess.Id != currentProcess.Id) &&
-                        (possibleMatchingProcess.MainModule.FileName == currentProcess.MainModule.FileName))
+                    possibleMatchingProcesses = System.Diagnostics.Process.GetProcessesByName(currentProcess.ProcessName);
+                    foreach (System.Diagnostics.Process possibleMatchingProcess in possibleMatchingProcesses)
                     {
-                        return possibleMatchingProcess;
+                        // Reading MainModule of another process can throw, for example across
+                        // bitness or access rights; that process is then skipped and the search
+                        // goes on.
+                        try
+                        {
+                            if ((possibleMatchingProcess.Id != currentProcess.Id) &&
+                                (possibleMatchingProcess.MainModule.FileName == currentProcess.MainModule.FileName))
+                            {
+                                return possibleMatchingProcess;
+                            }
+                        }
+                        catch
+                        {
+                        }
+                        // A process that is not returned is released.
+                        possibleMatchingProcess.Dispose();
                     }
+                    return null;
                 }
-                return null;
-            }
-            catch
-            {
-                return null;
+                catch
+                {
+                    return null;
+                }
             }
         }
     }

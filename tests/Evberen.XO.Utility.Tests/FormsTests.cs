@@ -91,6 +91,9 @@ namespace Evberen.XO.Utility.Tests
             MessageQueuedSingleWaitObject.WaitOne();
 
             Assert.True(setter.Wait(5000));
+            MessageQueuedSingleWaitObject.Set();
+            Assert.True(Task.Run(() => MessageQueuedSingleWaitObject.WaitOne()).Wait(5000));
+
         }
 
         [Fact]

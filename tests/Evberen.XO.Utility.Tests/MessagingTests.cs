@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 using System.Threading;
 using System.Windows.Forms;
+using Evberen.XO.Utility.ExceptionHandling;
 using Evberen.XO.Utility.SystemInteraction.FunctionCalls;
 using Evberen.XO.Utility.SystemInteraction.FunctionCalls.Conversion;
 using Evberen.XO.Utility.SystemInteraction.WindowsMessaging;
@@ -9,6 +11,25 @@ using Xunit;
 
 namespace Evberen.XO.Utility.Tests
 {
+    [Serializable]
+    public class Unexpected : ISerializable
+    {
+        public static bool Created;
+
+        public Unexpected()
+        {
+        }
+
+        protected Unexpected(SerializationInfo info, StreamingContext context)
+        {
+            Created = true;
+        }
+
+        public void GetObjectData(SerializationInfo info, StreamingContext context)
+        {
+        }
+    }
+
     public class MessagingTests
     {
         private class Dispatcher : IFunctionCallDispatcher
@@ -68,6 +89,30 @@ namespace Evberen.XO.Utility.Tests
         }
 
         [Fact]
+        public void AReceiverReadsNoTypeButItsProtocol()
+        {
+            string title = "Receiver " + Guid.NewGuid();
+            IntPtr caller = IntPtr.Zero;
+            ManualResetEvent created = new ManualResetEvent(false);
+            Thread receiverThread = new Thread(() =>
+            {
+                new FunctionCallReceiver(title, new Dispatcher());
+                caller = new CopyDataMessageReceiver("Caller " + Guid.NewGuid(), (handle, data) => FunctionCallResult.Success).Handle;
+                created.Set();
+                Application.Run();
+            });
+            receiverThread.IsBackground = true;
+            receiverThread.Start();
+            created.WaitOne();
+
+            IntPtr result = new CopyDataMessageSender(title).SendMessage(FunctionCallBinaryConvert.FromClassToBinary(new Unexpected()), caller);
+
+
+            Assert.Equal((IntPtr)FunctionCallResult.UnknownError, result);
+            Assert.False(Unexpected.Created);
+        }
+
+        [Fact]
         public void FunctionCallToAnUnknownWindowThrows()
         {
             FunctionCallSender sender = new FunctionCallSender("No window " + Guid.NewGuid());
@@ -90,6 +135,22 @@ namespace Evberen.XO.Utility.Tests
                 messaging.SendMessage("Grüße");
 
                 Assert.Equal(new object[] { 42, 5000000000L, "Grüße" }, received.ToArray());
+
+                // The library's own handler, once created by another test, takes the report too.
+                List<Exception> reported = new List<Exception>();
+                ThreadExceptionEventHandler report = (sender, args) => reported.Add(args.Exception);
+                EventHandler subscriber = (sender, args) => reported.Add(((ExceptionEventArgs)args).Exception);
+                Application.ThreadException += report;
+                EvberenExceptionHandler.UnhandledExceptionThrown += subscriber;
+                messaging.MessageReceived += value => { throw new InvalidOperationException("handler failed"); };
+                messaging.SendMessage(1);
+                Application.DoEvents();
+                Application.ThreadException -= report;
+                EvberenExceptionHandler.UnhandledExceptionThrown -= subscriber;
+                Assert.NotEmpty(reported);
+                Assert.All(reported, exception => Assert.Equal("handler failed", exception.Message));
+
+
             }
         }
 

@@ -27,6 +27,9 @@ namespace Evberen.XO.Utility.Tests
             Assert.Equal("axis", copy.Name);
             Assert.Equal(new[] { 1, 2 }, copy.Values);
             Assert.Throws<ArgumentNullException>(() => FunctionCallBinaryConvert.FromBinaryToClass(null));
+            Assert.Equal(11, arguments[arguments.Length - 1]);
+            Assert.Equal(11, payload[payload.Length - 1]);
+
         }
 
         [Fact]

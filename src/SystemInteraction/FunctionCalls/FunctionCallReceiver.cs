@@ -141,7 +141,7 @@ namespace Evberen.XO.Utility.SystemInteraction.FunctionCalls
 			{
 				VersionIndependentBinaryFormatter formatter = new VersionIndependentBinaryFormatter();
 				formatter.Serialize(memroryStream, functionCallReturnProtocol);
-				return memroryStream.GetBuffer();
+				return memroryStream.ToArray();
 			}
 		}
 
@@ -170,7 +170,8 @@ namespace Evberen.XO.Utility.SystemInteraction.FunctionCalls
 			//--------------------------------------------------------
 			using (MemoryStream memoryStream = new MemoryStream(data))
 			{
-				VersionIndependentBinaryFormatter formatter = new VersionIndependentBinaryFormatter();
+				// Messages come from any process, so only the protocol's own types are read.
+				VersionIndependentBinaryFormatter formatter = new VersionIndependentBinaryFormatter(new Type[] { typeof(FunctionCallSendProtocol), typeof(Guid) });
 				var functionCallSendProtocol = formatter.Deserialize(memoryStream) as FunctionCallSendProtocol;
 
 				functionCallGuid = functionCallSendProtocol.FunctionCallGuid.ToString();
@@ -196,7 +197,7 @@ namespace Evberen.XO.Utility.SystemInteraction.FunctionCalls
 			{
 				VersionIndependentBinaryFormatter formatter = new VersionIndependentBinaryFormatter();
 				formatter.Serialize(memroryStream, functionCallReturnProtocol);
-				return memroryStream.GetBuffer();
+				return memroryStream.ToArray();
 			}
 		}
 
@@ -240,9 +241,16 @@ namespace Evberen.XO.Utility.SystemInteraction.FunctionCalls
 			}
 			catch (Exception ex)
 			{
+				// A message that could not be read has no call to answer.
+				if (functionCallGuid == null)
+				{
+					return FunctionCallResult.UnknownError;
+				}
+
 				SendExceptionToCaller(callingWindowHandle, functionCallGuid, ex);
 				return FunctionCallResult.HandledExceptionError;
 			}
+
 		}
 		#endregion // Event handlers
 	}

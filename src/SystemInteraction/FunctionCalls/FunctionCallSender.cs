@@ -114,7 +114,7 @@ namespace Evberen.XO.Utility.SystemInteraction.FunctionCalls
 			{
 				VersionIndependentBinaryFormatter formatter = new VersionIndependentBinaryFormatter();
 				formatter.Serialize(memroryStream, functionCallSendProtocol);
-				return memroryStream.GetBuffer();
+				return memroryStream.ToArray();
 			}
 		}
 		#endregion // Creating provocols
@@ -164,8 +164,11 @@ namespace Evberen.XO.Utility.SystemInteraction.FunctionCalls
 
 		    using (MemoryStream memoryStream = new MemoryStream(receivedData))
 		    {
-		        VersionIndependentBinaryFormatter formatter = new VersionIndependentBinaryFormatter();
+		        // Messages come from any process, so only the protocol's own types are read: the
+		        // answer, its GUID and an exception with its data dictionary.
+		        VersionIndependentBinaryFormatter formatter = new VersionIndependentBinaryFormatter(new Type[] { typeof(FunctionCallReturnProtocol), typeof(Guid), typeof(Exception), typeof(System.Collections.IDictionary) });
 		        var functionCallReturnProtocol = formatter.Deserialize(memoryStream) as FunctionCallReturnProtocol;
+
 
 		        if (!functionCallGuid.Equals(functionCallReturnProtocol.FunctionCallGuid))
 		        {

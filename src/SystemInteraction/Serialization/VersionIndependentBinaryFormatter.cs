@@ -18,6 +18,16 @@ namespace Evberen.XO.Utility.SystemInteraction.Serialization
             this.binaryFormatter.Binder = new VersionIndependentSerializationBinder();
         }
 
+        /// <summary>
+        /// Deserializes only the given types and types derived from them; any other type in a
+        /// stream throws a <see cref="SerializationException"/>.
+        /// </summary>
+        public VersionIndependentBinaryFormatter(Type[] allowedTypes)
+        {
+            this.binaryFormatter = new BinaryFormatter();
+            this.binaryFormatter.Binder = new VersionIndependentSerializationBinder(allowedTypes);
+        }
+
         public object Deserialize(Stream serializationStream)
         {
             return this.binaryFormatter.Deserialize(serializationStream);
@@ -33,6 +43,19 @@ namespace Evberen.XO.Utility.SystemInteraction.Serialization
     {
         // This method uses Hashtable, because there is no prior declared generic type for less to Framework 4.0. (So that the XOSC can use it.)
         private Hashtable types = new Hashtable();
+        /// <summary>
+        /// Null allows every type.
+        /// </summary>
+        private readonly Type[] allowedTypes;
+
+        public VersionIndependentSerializationBinder()
+        {
+        }
+
+        public VersionIndependentSerializationBinder(Type[] allowedTypes)
+        {
+            this.allowedTypes = allowedTypes;
+        }
         
         public override Type BindToType(string assemblyName, string typeName)
         {
@@ -47,7 +70,13 @@ namespace Evberen.XO.Utility.SystemInteraction.Serialization
 					types.Add(namekey, deserializetype);
 				}
 			}
+            // A type that is not allowed is refused before the formatter can create it.
+            if (allowedTypes != null && (deserializetype == null || !allowedTypes.Any(allowedType => allowedType.IsAssignableFrom(deserializetype))))
+            {
+                throw new SerializationException(string.Format("The type '{0}' is not allowed in this stream.", typeName));
+            }
             return deserializetype;
+
         }
 
         private static Type GetVersionIndependentType(string typeName)

@@ -94,8 +94,10 @@ namespace Evberen.XO.Utility.SystemInteraction.WindowsMessaging
 
 					break;
 				default:
-					// All other messages are not handled
+					// All other messages, window creation among them, go to the default handling.
+					base.WndProc(ref m);
 					return;
+
 			}
 		}
 

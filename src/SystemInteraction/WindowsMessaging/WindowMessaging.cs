@@ -188,7 +188,9 @@ namespace Evberen.XO.Utility.SystemInteraction.WindowsMessaging
         /// <param name="int64Value">The int64 value.</param>
         public void SendMessage(long int64Value)
         {
-            PostMessage(WindowHandle, MessageId,MessageType.Int64, int64Value);            
+            // LPARAM is pointer-sized, so the value travels as an IntPtr; a 32-bit process
+            // cannot post a value beyond its range and throws OverflowException.
+            PostMessage(WindowHandle, MessageId,MessageType.Int64, new IntPtr(int64Value));            
         }
 
         /// <summary>
@@ -230,9 +232,12 @@ namespace Evberen.XO.Utility.SystemInteraction.WindowsMessaging
                         MessageReceived(messageObject);
                     }
                 }
-                catch
+                catch (Exception exception)
                 {
+                    // A failure in decoding or in a handler goes to the application's handler.
+                    Application.OnThreadException(exception);
                 }
+
             }
             base.WndProc(ref m);
         }

@@ -67,7 +67,7 @@ namespace Evberen.XO.Utility.SystemInteraction.FunctionCalls.Conversion
                 VersionIndependentBinaryFormatter bf = new VersionIndependentBinaryFormatter();
                 bf.Serialize(ms, arguments);
 
-                data = ms.GetBuffer();
+                data = ms.ToArray();
             }
 
             return data;
@@ -98,7 +98,7 @@ namespace Evberen.XO.Utility.SystemInteraction.FunctionCalls.Conversion
                 VersionIndependentBinaryFormatter bf = new VersionIndependentBinaryFormatter();
                 bf.Serialize(ms, classInstance);
 
-                data = ms.GetBuffer();
+                data = ms.ToArray();
             }
 
             return data;
