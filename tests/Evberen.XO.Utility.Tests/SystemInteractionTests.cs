@@ -29,6 +29,8 @@ namespace Evberen.XO.Utility.Tests
             Assert.Throws<ArgumentNullException>(() => FunctionCallBinaryConvert.FromBinaryToClass(null));
             Assert.Equal(11, arguments[arguments.Length - 1]);
             Assert.Equal(11, payload[payload.Length - 1]);
+            Assert.Throws<System.Runtime.Serialization.SerializationException>(() => FunctionCallBinaryConvert.FromBinaryToArguments(payload));
+
 
         }
 

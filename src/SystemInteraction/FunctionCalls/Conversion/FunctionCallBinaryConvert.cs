@@ -35,8 +35,10 @@ namespace Evberen.XO.Utility.SystemInteraction.FunctionCalls.Conversion
 
             using (MemoryStream ms = new MemoryStream(data))
             {
-                VersionIndependentBinaryFormatter bf = new VersionIndependentBinaryFormatter();
+                // Arguments arrive from other processes, so nothing but a string array is read.
+                VersionIndependentBinaryFormatter bf = new VersionIndependentBinaryFormatter(new Type[] { typeof(string[]) });
                 arguments = (string[]) bf.Deserialize(ms);
+
             }
 
             return arguments;
