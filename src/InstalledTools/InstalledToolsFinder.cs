@@ -523,7 +523,6 @@ namespace Evberen.XO.Utility.InstalledTools
             string vijeoFrameDirectory = this.GetPathOfVijeoFrameDirFromRegistry();
             string vijeoDesignerRuntimeInstallerPath = vijeoFrameDirectory.Length == 0 ? null : Path.Combine(vijeoFrameDirectory, this.VijeoDesignerRuntimeInstallerToolName);
 
-
             if (atvWizardFirmwareLoaderPath != null && File.Exists(atvWizardFirmwareLoaderPath))
             {
                 installedTools.Add(new InstalledTool(atvWizardFirmwareLoaderPath, StringResource.DownloadATV, ToolCategory.LegacyServiceTool));

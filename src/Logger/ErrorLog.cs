@@ -450,7 +450,6 @@ namespace Evberen.XO.Utility.Logger
                 }
                 string strDirectory = strLogPath.Trim().Substring(0, lastBackSlash);
 
-
                 //Create the directory if it does not exist yet.
                 if (!Directory.Exists(strDirectory))
                 {

@@ -536,7 +536,6 @@ namespace Evberen.XO.Utility.Settings
             {
                 // If configuring fails, for example because the folder is not accessible, retry
                 // every 5 seconds.
-
                 fileWatchInitTimer.Interval = 5000;
                 fileWatchInitTimer.Enabled = true;
             }

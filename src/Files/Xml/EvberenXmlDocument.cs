@@ -271,7 +271,6 @@ namespace Evberen.XO.Utility.Files.Xml
 			}
 		}
 
-
 		/// <summary>
 		/// Gets/sets the last updated property.
 		/// </summary>
