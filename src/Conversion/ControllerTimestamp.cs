@@ -27,7 +27,7 @@ namespace Evberen.XO.Utility.Conversion
             DateTime timestamp_result = new DateTime(timestamp);
             // The timestamp counts whole seconds since baseTime, and one second is 10,000,000
             // ticks. For example, 60 becomes 1970-01-01 00:01:00. Negative input throws.
-            return new DateTime(timestamp_result.Ticks * 10000000 + baseTime.Ticks);
+            return new DateTime(timestamp_result.Ticks * TimeSpan.TicksPerSecond + baseTime.Ticks);
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace Evberen.XO.Utility.Conversion
         {
             // Inverse of GetTime. Sub-second parts are truncated, so 00:01:00.9 gives 60.
             // DateTime.Kind is ignored.
-            return (windowsTime.Ticks - ControllerTimestamp.BaseTime.Ticks) / ((long)10000 * (long)1000); //convert ticks to seconds
+            return (windowsTime.Ticks - ControllerTimestamp.BaseTime.Ticks) / TimeSpan.TicksPerSecond; //convert ticks to seconds
         }
 
         /// <summary>

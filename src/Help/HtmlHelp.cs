@@ -56,7 +56,7 @@ namespace Evberen.XO.Utility.Help
 		/// </summary>
 		public static HelpNavigator NamedTopicHelpNavigator
 		{
-			get { return unchecked((HelpNavigator)0x80000008); }
+			get { return TopicHelpNavigatorNamed; }
 		}
 		#endregion
 

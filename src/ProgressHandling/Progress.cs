@@ -473,7 +473,7 @@ namespace Evberen.XO.Utility.ProgressHandling
             // Milliseconds since DateTime's epoch: Ticks are 100 ns, so 10000 ticks make one
             // millisecond. Follows the local wall clock, so a clock change can move elapsed time
             // backwards or forwards.
-            return (System.DateTime.Now.Ticks / 10000);
+            return (System.DateTime.Now.Ticks / System.TimeSpan.TicksPerMillisecond);
         }
 
         //-------------------------------------------------
