@@ -103,7 +103,7 @@ namespace Evberen.XO.Utility.Comparison
 					compResult = 1;
 				}
 			}
-			catch ( Exception exception )
+			catch ( Exception )
 			{
 				compResult = String.Compare(compX, compY);
 			}

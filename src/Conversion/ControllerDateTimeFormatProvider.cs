@@ -28,8 +28,7 @@ namespace Evberen.XO.Utility.Conversion
             }
 
             // A new instance per call, so no state is shared between calls or callers.
-            DateTimeFormatInfo providedFormatInfo = CreateFormatInfo();
-            return providedFormatInfo; 
+            return CreateFormatInfo();
         }
  
         private static DateTimeFormatInfo CreateEnglishFormatInfo()

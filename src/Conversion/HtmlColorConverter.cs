@@ -31,7 +31,7 @@ namespace Evberen.XO.Utility.Conversion
 					String.Format("{0:x2}", color.G) +
 					String.Format("{0:x2}", color.B);
 			}
-			catch ( Exception exception )
+			catch ( Exception )
 			{
 				// Unbekannte HTML-Farben
 			}
@@ -72,7 +72,7 @@ namespace Evberen.XO.Utility.Conversion
 				// The result is always fully opaque, because no alpha is read from the string.
 				return Color.FromArgb(r, g, b);
 			}
-			catch ( Exception exception )
+			catch ( Exception )
 			{
 				// Unbekannte HTML-Farben
             }

@@ -408,8 +408,7 @@ namespace Evberen.XO.Utility.Conversion
         /// <param name="version">string with version information</param>
         public static Version ParseToVersion(string version)
         {
-            VersionReader r = new VersionReader(version);
-            return r.Version;
+            return new VersionReader(version).Version;
         }
 
         /// <summary>

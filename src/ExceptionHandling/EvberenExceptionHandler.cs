@@ -116,9 +116,8 @@ namespace Evberen.XO.Utility.ExceptionHandling
             {
                 // If the form cannot be shown, a plain message box with the stack trace is used.
                 // Its Abort/Retry/Ignore result is returned in the same way.
-                string errorMsg;
-                errorMsg = "The following error occured in '"+applicationName+"':\n";
-                errorMsg = errorMsg + exception.Message + "\n\nStack Trace:\n" + exception.StackTrace;
+                string errorMsg = "The following error occured in '"+applicationName+"':\n" +
+                                  exception.Message + "\n\nStack Trace:\n" + exception.StackTrace;
                 return MessageBox.Show(errorMsg, applicationName, MessageBoxButtons.AbortRetryIgnore,
                                 MessageBoxIcon.Stop);
             }
@@ -134,9 +133,8 @@ namespace Evberen.XO.Utility.ExceptionHandling
         /// </summary>
         public static DialogResult ShowThreadExceptionDialog(Exception exception, MessageBoxButtons messageBoxButtons)
         {
-            string errorMsg;
-            errorMsg = "Es ist folgender Fehler aufgetreten:\n";
-            errorMsg = errorMsg + exception.Message + "\n\nStack Trace:\n" + exception.StackTrace;
+            string errorMsg = "Es ist folgender Fehler aufgetreten:\n" +
+                              exception.Message + "\n\nStack Trace:\n" + exception.StackTrace;
             return MessageBox.Show(errorMsg, applicationName, messageBoxButtons, MessageBoxIcon.Stop);
         }
     }

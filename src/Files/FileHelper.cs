@@ -29,11 +29,8 @@ namespace Evberen.XO.Utility.Files
 				Directory.CreateDirectory(Dst);
 			}
 
-			String[] Files;
+			String[] Files = Directory.GetFileSystemEntries(Src);
 
-			Files = Directory.GetFileSystemEntries(Src);
-
-			String file;
 			foreach (String element in Files)
 			{
 				if (Directory.Exists(element))
@@ -43,7 +40,7 @@ namespace Evberen.XO.Utility.Files
 				}
 				else
 				{
-					file = Dst + Path.GetFileName(element);
+					String file = Dst + Path.GetFileName(element);
                     if (File.Exists(file))
                     {
                         // Remove a read-only file before overriding

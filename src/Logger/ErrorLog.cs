@@ -317,9 +317,7 @@ namespace Evberen.XO.Utility.Logger
 
                 if (objException != null)
                 {
-                    Exception finalException;
-
-                    finalException = objException;
+                    Exception finalException = objException;
                     sw.WriteLine("Error      : [" + objException.GetType().ToString() + "]" + objException.Message.Trim());
 
                     Exception innerException = objException.InnerException;
@@ -341,7 +339,7 @@ namespace Evberen.XO.Utility.Logger
                     
                     if (finalException.StackTrace != null)
                     {
-                        sw.WriteLine("Stack Trace: " + finalException.StackTrace.ToString().Trim());
+                        sw.WriteLine("Stack Trace: " + finalException.StackTrace.Trim());
                     }
                 }
 

@@ -310,8 +310,7 @@ namespace Evberen.XO.Utility.Printing
                 CopyResources(destinationPath, s);
             }
 
-            string html = "";
-            html = LoadHTMLFromFile(destinationPath + "\\" + s);
+            string html = LoadHTMLFromFile(destinationPath + "\\" + s);
             html = PrepareHTMLDocument(pages, html, destinationPath);
             SaveHTMLToFile(destinationPath + "\\" + s, html);
             StartBrowser(destinationPath + "\\" + s);
@@ -366,24 +365,21 @@ namespace Evberen.XO.Utility.Printing
                     Directory.CreateDirectory(dst);
                 }
 
-                string[] fileArray = Directory.GetDirectories(src);
-                foreach (string file in fileArray)
+                foreach (string directory in Directory.GetDirectories(src))
                 {
-                    if (!CopyDirectory(file, dst + Path.GetFileName(file)))
+                    if (!CopyDirectory(directory, dst + Path.GetFileName(directory)))
                     {
                         return false;
                     }
                 }
 
-
-                fileArray = Directory.GetFiles(src);
-                foreach (string file in fileArray)
+                foreach (string file in Directory.GetFiles(src))
                 {
-                    string x = dst + Path.GetFileName(file);
-                    File.Copy(file, x, true);
+                    string target = dst + Path.GetFileName(file);
+                    File.Copy(file, target, true);
                     // Clears read-only so later copies into the same target and SaveHTMLToFile can
                     // write to the file.
-                    File.SetAttributes(x, File.GetAttributes(x) & ~FileAttributes.ReadOnly);
+                    File.SetAttributes(target, File.GetAttributes(target) & ~FileAttributes.ReadOnly);
                 }
 
                 return true;
@@ -412,12 +408,9 @@ namespace Evberen.XO.Utility.Printing
             html = html.Replace("##placeholder#navigation##", "");
             string s = "";
 
-            IPrintPage page;
-            PrintInfo pi;
-            foreach (object o in pages)
+            foreach (IPrintPage page in pages)
             {
-                page = (IPrintPage)o;
-                pi = new PrintInfo();
+                PrintInfo pi = new PrintInfo();
                 pi.ApplicationTitle = ApplicationTitle;
                 pi.TempPath = tempPath;
                 if (page.PreparePrint(pi))

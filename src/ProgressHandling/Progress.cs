@@ -160,13 +160,8 @@ namespace Evberen.XO.Utility.ProgressHandling
         {
             get
             {
-                long hour;
-                hour = 1000;
                 // 1000 * 60 * 60 = 3,600,000 ms per hour.
-                hour *= 60;
-                hour *= 60;
-                
-                return Rate(hour);
+                return Rate(1000 * 60 * 60);
             }
         }
 
@@ -175,7 +170,7 @@ namespace Evberen.XO.Utility.ProgressHandling
         {
             get
             {
-                return ((GetTickCount() - startTime) == 0 ? false : true);
+                return (GetTickCount() - startTime) != 0;
             }
         }
 
@@ -365,29 +360,19 @@ namespace Evberen.XO.Utility.ProgressHandling
         //-------------------------------------------------
         public long Rate(long milliseconds)
         {
-
-            double result = 0;
-
             nowTime = GetTickCount();
 
-            // Example: 5000 ms elapsed with milliseconds=1000 gives tempDiv 5; a position of 250
+            // Example: 5000 ms elapsed with milliseconds=1000 gives 5 periods; a position of 250
             // gives a rate of 50 per second. Partial periods count, so 5999 ms gives 5.999.
-            long tt = ElapsedMilliseconds;
-            // Less than one full period elapsed returns 0, which also keeps tempDiv from being
+            long elapsed = ElapsedMilliseconds;
+            // Less than one full period elapsed returns 0, which also keeps periods from being
             // zero.
-            if (tt < milliseconds)
+            if (elapsed < milliseconds)
                 return 0;
 
-            long cp = currentPosition;
+            double periods = (double)elapsed / milliseconds;
 
-            double tempDiv = 0;
-
-            tempDiv = (double)tt / milliseconds;
-
-
-            result = (double)cp / (double)tempDiv;
-
-            return (long)result;
+            return (long)(currentPosition / periods);
         }
 
 

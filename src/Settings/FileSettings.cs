@@ -43,15 +43,8 @@ namespace Evberen.XO.Utility.Settings
 
         private System.Xml.XmlNode GetGroupNode(string group)
         {
-            try
-            {
-                // Names are quoted as XPath literals, so any text, apostrophes too, can be a name.
-                return xmlDoc.DocumentElement.SelectSingleNode("component[@name=" + NameLiteral(group) + "]");
-            }
-            catch (Exception ex)
-            {
-                throw ex;
-            }
+            // Names are quoted as XPath literals, so any text, apostrophes too, can be a name.
+            return xmlDoc.DocumentElement.SelectSingleNode("component[@name=" + NameLiteral(group) + "]");
         }
 
         private System.Xml.XmlNode GetParameterNode(string group, string parameter)

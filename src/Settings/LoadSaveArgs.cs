@@ -20,7 +20,7 @@ namespace Evberen.XO.Utility.Settings
         /// <summary>
         /// Leaves XmlDataDocument null until it is set.
         /// </summary>
-        public LoadSaveArgs() : this((EvberenXmlDocument)null)
+        public LoadSaveArgs() : this(null)
         {
         }
 

@@ -48,8 +48,7 @@ namespace Evberen.XO.Utility.Settings
             get
             {
                 // Returns null when the element is absent.
-                string res = XmlHelper.GetValueByPath(xmlDoc.DocumentElement, "fileoptions/autofilesavefilename", null);
-                return res;
+                return XmlHelper.GetValueByPath(xmlDoc.DocumentElement, "fileoptions/autofilesavefilename", null);
             }
         }
 
@@ -85,8 +84,7 @@ namespace Evberen.XO.Utility.Settings
         {
             get 
             {
-                string res = XmlHelper.GetValueByPath(xmlDoc.DocumentElement, "application/usermode", null);
-                return res;
+                return XmlHelper.GetValueByPath(xmlDoc.DocumentElement, "application/usermode", null);
             }
         }
 

@@ -22,7 +22,6 @@ namespace Evberen.XO.Utility.VerifySignature
             // UInt32 WINTRUST_ACTION_GENERIC_VERIFY_V2 = {0xaac56b,0xcd44,0x11d0,{0x8c,0xc2,0x0,0xc0,0x4f,0xc2,0x95,0xee}}
             Guid WINTRUST_ACTION_GENERIC_VERIFY_V2 = new Guid("{00AAC56B-CD44-11d0-8CC2-00C04FC295EE}");
 
-            uint result = 0;
             // Guid.Empty passes no known subject. The using blocks keep all three unmanaged blocks
             // alive until after the call returns and free them in reverse order.
             using (WINTRUST_FILE_INFO fileInfo = new WINTRUST_FILE_INFO(fileName, Guid.Empty))
@@ -39,8 +38,7 @@ namespace Evberen.XO.Utility.VerifySignature
                 Marshal.StructureToPtr(wtd, pWVTData, true);
 
                 // call WinVerifyTrust
-                result = WinVerifyTrust(IntPtr.Zero, pGuid, pWVTData);
-                return result;
+                return WinVerifyTrust(IntPtr.Zero, pGuid, pWVTData);
             }
         }
 

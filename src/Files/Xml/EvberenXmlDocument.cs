@@ -288,8 +288,7 @@ namespace Evberen.XO.Utility.Files.Xml
    				CultureInfo provider = new CultureInfo("en-US");
 				// The stored value is yyyy-MM-dd, which en-US parsing reads correctly; a missing
 				// property gives DateTime.MinValue.
-				DateTime date = DateTime.Parse(lastUpdated, provider);
-				return date;
+				return DateTime.Parse(lastUpdated, provider);
 			}
 			set
 			{

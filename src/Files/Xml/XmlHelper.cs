@@ -78,8 +78,7 @@ namespace Evberen.XO.Utility.Files.Xml
                     xPath = xPath.Substring(1);
                 }
 
-                XmlNode xndResult;
-                xndResult = xmlDoc.SelectSingleNode(xPath);
+                XmlNode xndResult = xmlDoc.SelectSingleNode(xPath);
                 // An existing node is returned without creating anything.
                 if (xndResult != null)
                     return xndResult;
@@ -90,9 +89,8 @@ namespace Evberen.XO.Utility.Files.Xml
 				// yet exist. A leading "//" gives an empty first segment, and CreateElement
 				// rejects it; the catch then returns null.
 				string[] paths = xPath.Split('/');
-				int i;
 
-				for (i = 0; i < paths.Length; i++ )
+				for (int i = 0; i < paths.Length; i++ )
                 {
                     path.Append(paths[i]);
                     XmlNode next = xmlDoc.SelectSingleNode(path.ToString());

@@ -80,16 +80,13 @@ namespace Evberen.XO.Utility.SystemInteraction.WindowsMessaging
 			{
 				case Win32ApiMessages.WM_COPYDATA:
 					// WM_COPYDATA: Copies data to another process.
-					Win32ApiMessages.COPYDATASTRUCT copyData = new Win32ApiMessages.COPYDATASTRUCT();
-					copyData = (Win32ApiMessages.COPYDATASTRUCT)Marshal.PtrToStructure(m.LParam, typeof(Win32ApiMessages.COPYDATASTRUCT));
+					Win32ApiMessages.COPYDATASTRUCT copyData = (Win32ApiMessages.COPYDATASTRUCT)Marshal.PtrToStructure(m.LParam, typeof(Win32ApiMessages.COPYDATASTRUCT));
 
 					if (copyData.cbData > 0)
 					{
 						var receivedData = new byte[copyData.cbData];
 						Marshal.Copy(copyData.lpData, receivedData, 0, copyData.cbData);
-						var functionCallResult = RaiseOnReceived(copyData.dwData, receivedData);
-						IntPtr intPtr = (IntPtr)functionCallResult;
-						m.Result = intPtr;
+						m.Result = (IntPtr)RaiseOnReceived(copyData.dwData, receivedData);
 					}
 
 					break;

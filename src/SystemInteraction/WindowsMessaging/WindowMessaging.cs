@@ -201,7 +201,6 @@ namespace Evberen.XO.Utility.SystemInteraction.WindowsMessaging
         {
             object messageObject = null;
             int messageType;
-            IntPtr intPtr;
             if (m.Msg == MessageId.ToInt32() || m.Msg == WM_COPYDATA)
             {
                 try
@@ -211,8 +210,7 @@ namespace Evberen.XO.Utility.SystemInteraction.WindowsMessaging
                     switch (messageType)
                     {
                         case MessageType.String:
-                            intPtr = m.LParam;
-                            messageObject = Marshal.PtrToStringAnsi(intPtr);
+                            messageObject = Marshal.PtrToStringAnsi(m.LParam);
                             break;
                         case MessageType.Int32:
                             messageObject = (int)m.LParam;
