@@ -150,33 +150,33 @@ namespace Evberen.XO.Utility.Help
 				bool xmldocLoaded = false;
 				// For example, App.exe is looked for as Help\App_HtmlHelp.xml next to the
 				// executable.
-				string helpPath = Path.GetFileNameWithoutExtension(Application.ExecutablePath) + "_HtmlHelp.xml";
-				string fileName;
-				string helpPath2 = Application.StartupPath + "\\Help";
-				helpPath2 = Path.Combine(helpPath2, helpPath);
-				if (File.Exists(helpPath2))
+				string mappingFileName = Path.GetFileNameWithoutExtension(Application.ExecutablePath) + "_HtmlHelp.xml";
+				string resourceName;
+				string mappingFilePath = Application.StartupPath + "\\Help";
+				mappingFilePath = Path.Combine(mappingFilePath, mappingFileName);
+				if (File.Exists(mappingFilePath))
 				{
-					xmldoc.Load(helpPath2);
+					xmldoc.Load(mappingFilePath);
 					xmldocLoaded = true;
 				}
 				else
 				{
-					fileName = null;
-					Assembly a = Assembly.GetEntryAssembly();
+					resourceName = null;
+					Assembly entryAssembly = Assembly.GetEntryAssembly();
 					// Takes the first embedded resource whose name ends in _HtmlHelp.xml. A null
 					// entry assembly throws here before the later null check, and the catch then
 					// swallows it.
-					foreach (string s in a.GetManifestResourceNames())
+					foreach (string s in entryAssembly.GetManifestResourceNames())
 					{
 						if (s.EndsWith("_HtmlHelp.xml"))
 						{
-							fileName = s;
+							resourceName = s;
 							break;
 						}
 					}
-					if (fileName != null && a != null)
+					if (resourceName != null && entryAssembly != null)
 					{
-						using (Stream stream = a.GetManifestResourceStream(fileName))
+						using (Stream stream = entryAssembly.GetManifestResourceStream(resourceName))
 						{
 							xmldoc.Load(stream);
 						}
@@ -239,20 +239,20 @@ namespace Evberen.XO.Utility.Help
 			string cultureName = Thread.CurrentThread.CurrentUICulture.Name;
 			// Takes the text before the first dot, so My.App.exe becomes My.
 			string exename = Path.GetFileName(Application.ExecutablePath).Split('.')[0];
-			string helpPath = HelpPath;
-			if(helpPath == null)
-				helpPath = Application.StartupPath + "\\Help";
+			string helpDirectory = HelpPath;
+			if(helpDirectory == null)
+				helpDirectory = Application.StartupPath + "\\Help";
 			// Tries a culture-specific file first, for example App.de-DE.chm, then falls back to
 			// App.chm.
-			string helppath = helpPath + "\\" + exename + (cultureName.Length == 0 ? "" : "." + cultureName) + ".chm";
-			if (!File.Exists(helppath))
+			string helpFilePath = helpDirectory + "\\" + exename + (cultureName.Length == 0 ? "" : "." + cultureName) + ".chm";
+			if (!File.Exists(helpFilePath))
 			{
-				helppath = helpPath + "\\" + exename + ".chm";
+				helpFilePath = helpDirectory + "\\" + exename + ".chm";
 			}
 
 			HelpEventArgsExt helpEventArgsExt = new HelpEventArgsExt(hlpevent);
 			helpEventArgsExt.Parent = Parent;
-			helpEventArgsExt.URL = helppath;
+			helpEventArgsExt.URL = helpFilePath;
 
 			if (HelpRequestedExt != null)
 			{

@@ -22,11 +22,11 @@ namespace Evberen.XO.Utility.Help
                     // Builds a language-specific variant next to the neutral file. For example,
                     // "Help\Main.chm" with German UI becomes "Help\Main.de.chm". If that file is
                     // missing, the neutral file is used.
-                    string neutralLanguageDifferenceFileName = Path.GetFileNameWithoutExtension(neutralLanguageFilePath)
+                    string languageFileName = Path.GetFileNameWithoutExtension(neutralLanguageFilePath)
                         + "."
                         + Thread.CurrentThread.CurrentUICulture.TwoLetterISOLanguageName
                         + Path.GetExtension(neutralLanguageFilePath);
-                    string helpFilePath = Path.Combine(Path.GetDirectoryName(neutralLanguageFilePath), neutralLanguageDifferenceFileName);
+                    string helpFilePath = Path.Combine(Path.GetDirectoryName(neutralLanguageFilePath), languageFileName);
                     if (File.Exists(helpFilePath))
                     {
                         return helpFilePath;
@@ -39,14 +39,14 @@ namespace Evberen.XO.Utility.Help
 
                 // Prepare search in registry
                 // Both registry keys are closed on every return.
-                using (RegistryKey installAspect = Registry.LocalMachine.OpenSubKey("Software\\JaldeMex\\PacDrive3 OnlineHelp"))
+                using (RegistryKey installKey = Registry.LocalMachine.OpenSubKey("Software\\JaldeMex\\PacDrive3 OnlineHelp"))
                 {
-                    if (installAspect == null)
+                    if (installKey == null)
                     {
                         return null;
                     }
 
-                    string installDirPath = installAspect.GetValue("InstallDir") as string;
+                    string installDirPath = installKey.GetValue("InstallDir") as string;
                     if (installDirPath == null)
                     {
                         return null;
@@ -58,20 +58,20 @@ namespace Evberen.XO.Utility.Help
                         return null;
                     }
 
-                    using (RegistryKey versionAspect = installAspect.OpenSubKey(version))
+                    using (RegistryKey versionKey = installKey.OpenSubKey(version))
                     {
-                        if (versionAspect == null)
+                        if (versionKey == null)
                         {
                             return null;
                         }
 
-                        string entryChmAspect = ConfigurationManager.AppSettings["EntryCHM"];
-                        if (entryChmAspect == null)
+                        string entryChmValueName = ConfigurationManager.AppSettings["EntryCHM"];
+                        if (entryChmValueName == null)
                         {
                             return null;
                         }
 
-                        string entryChmPath = versionAspect.GetValue(entryChmAspect) as string;
+                        string entryChmPath = versionKey.GetValue(entryChmValueName) as string;
                         if (entryChmPath == null)
                         {
                             return null;

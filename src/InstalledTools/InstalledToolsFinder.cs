@@ -282,10 +282,10 @@ namespace Evberen.XO.Utility.InstalledTools
         {
             string keyName = "SOFTWARE\\JaldeMex\\"; // 6.2 version
             RegistryKey reg = null;
+            RegistryKey jaldeMexKey = null;
             RegistryKey vijeoDesignerKey = null;
             RegistryKey vijeoFrameKey = null;
-            RegistryKey vijeoDesignerVersionKey = null;
-            string str = string.Empty;
+            string vijeoFrameDirectory = string.Empty;
             try
             {
                 // The 32-bit registry view is forced so a 64-bit process reads the same keys that
@@ -293,36 +293,36 @@ namespace Evberen.XO.Utility.InstalledTools
                 reg = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32); //// 64-bit windows system
                 if (reg != null)
                 {
-                    vijeoDesignerKey = reg.OpenSubKey(keyName);
+                    jaldeMexKey = reg.OpenSubKey(keyName);
                     // A missing JaldeMex key gives null here. The NullReferenceException is caught
                     // and logged.
-                    foreach (string subName in vijeoDesignerKey.GetSubKeyNames())
+                    foreach (string subName in jaldeMexKey.GetSubKeyNames())
                     {
                         if (string.Equals(subName, this.VijeoDesignerRegistryKey, StringComparison.OrdinalIgnoreCase))
                         {
-                            vijeoFrameKey = vijeoDesignerKey.OpenSubKey(subName);
-                            foreach (string vijeoFrameVersionName in vijeoFrameKey.GetSubKeyNames())
+                            vijeoDesignerKey = jaldeMexKey.OpenSubKey(subName);
+                            foreach (string vijeoDesignerSubName in vijeoDesignerKey.GetSubKeyNames())
                             {
-                                if (string.Equals(vijeoFrameVersionName, "Vijeo-Frame", StringComparison.OrdinalIgnoreCase))
+                                if (string.Equals(vijeoDesignerSubName, "Vijeo-Frame", StringComparison.OrdinalIgnoreCase))
                                 {
-                                    vijeoDesignerVersionKey = vijeoFrameKey.OpenSubKey(vijeoFrameVersionName);
+                                    vijeoFrameKey = vijeoDesignerKey.OpenSubKey(vijeoDesignerSubName);
                                     break;
                                 }
                             }
 
-                            if (vijeoDesignerVersionKey != null)
+                            if (vijeoFrameKey != null)
                             {
                                 break;
                             }
                         }
                     }
 
-                    if (vijeoDesignerVersionKey != null)
+                    if (vijeoFrameKey != null)
                     {
                         // A missing Install key or WBPATH value throws, and the path stays empty.
-                        using (RegistryKey installKey = vijeoDesignerVersionKey.OpenSubKey("Install"))
+                        using (RegistryKey installKey = vijeoFrameKey.OpenSubKey("Install"))
                         {
-                            str = installKey.GetValue("WBPATH").ToString();
+                            vijeoFrameDirectory = installKey.GetValue("WBPATH").ToString();
                         }
                     }
                 }
@@ -338,6 +338,11 @@ namespace Evberen.XO.Utility.InstalledTools
                     reg.Dispose();
                 }
 
+                if (jaldeMexKey != null)
+                {
+                    jaldeMexKey.Dispose();
+                }
+
                 if (vijeoDesignerKey != null)
                 {
                     vijeoDesignerKey.Dispose();
@@ -347,14 +352,9 @@ namespace Evberen.XO.Utility.InstalledTools
                 {
                     vijeoFrameKey.Dispose();
                 }
-
-                if (vijeoDesignerVersionKey != null)
-                {
-                    vijeoDesignerVersionKey.Dispose();
-                }
             }
 
-            return str;
+            return vijeoFrameDirectory;
         }
 
         /// <summary>

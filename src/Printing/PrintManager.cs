@@ -30,7 +30,7 @@ namespace Evberen.XO.Utility.Printing
 
         #endregion fields
 
-        #region construtor
+        #region constructor
 
         public static PrintManager Instance
         {
@@ -73,7 +73,7 @@ namespace Evberen.XO.Utility.Printing
         protected PrintManager()
         { }
 
-        #endregion construtor
+        #endregion constructor
 
         #region methodes
 
@@ -81,9 +81,9 @@ namespace Evberen.XO.Utility.Printing
         {
             // GetEntryAssembly is null when called from unmanaged hosts, so this assumes a normal
             // executable entry point.
-            string t = Assembly.GetEntryAssembly().GetName().Name;
-            stdfilename = t;
-            applicationTitle = t;
+            string entryAssemblyName = Assembly.GetEntryAssembly().GetName().Name;
+            stdfilename = entryAssemblyName;
+            applicationTitle = entryAssemblyName;
         }
 
         /// <summary>
@@ -269,22 +269,22 @@ namespace Evberen.XO.Utility.Printing
         {
             // Each run gets its own folder named <stdfilename>-yyyy-MM-dd_HH-mm-ss, for example
             // App-2024-03-07_14-05-09. Two runs in the same second share one folder.
-            DateTime tomorrow = System.DateTime.Now;
-            string s = Path.Combine(PrintOutputDirectory,
+            DateTime now = System.DateTime.Now;
+            string outputDirectory = Path.Combine(PrintOutputDirectory,
                 stdfilename + "-" +
-                tomorrow.Year.ToString("0000") + "-" +
-                tomorrow.Month.ToString("00") + "-" +
-                tomorrow.Day.ToString("00") + "_" +
-                tomorrow.Hour.ToString("00") + "-" +
-                tomorrow.Minute.ToString("00") + "-" +
-                tomorrow.Second.ToString("00"));
+                now.Year.ToString("0000") + "-" +
+                now.Month.ToString("00") + "-" +
+                now.Day.ToString("00") + "_" +
+                now.Hour.ToString("00") + "-" +
+                now.Minute.ToString("00") + "-" +
+                now.Second.ToString("00"));
 
             if (!Directory.Exists(PrintOutputDirectory))
             {
                 Directory.CreateDirectory(PrintOutputDirectory);
             }
 
-            Print(pages, s);
+            Print(pages, outputDirectory);
         }
 
         /// <summary>
@@ -293,27 +293,27 @@ namespace Evberen.XO.Utility.Printing
         /// <param name="pages">Arraylist with all pages which should be printed - sorted</param>
         public void Print(ArrayList pages, string destinationPath)
         {
-            string tmpP = Application.StartupPath + "\\" + ExternalResourcePath + "\\" + ExternalPrintPath;
-            if (!Directory.Exists(tmpP))
+            string templateDirectory = Application.StartupPath + "\\" + ExternalResourcePath + "\\" + ExternalPrintPath;
+            if (!Directory.Exists(templateDirectory))
             {
                 // If the template folder is not next to the executable, look two levels up as
                 // well, which fits running from a build output folder inside a project tree.
-                tmpP = Application.StartupPath + "\\..\\..\\" + ExternalResourcePath + "\\" + ExternalPrintPath;
+                templateDirectory = Application.StartupPath + "\\..\\..\\" + ExternalResourcePath + "\\" + ExternalPrintPath;
             }
 
-            string s = "index.html";
+            string indexFileName = "index.html";
 
             // Uses the embedded resources only if the external folder could not be copied, for
             // example because it does not exist.
-            if (!CopyDirectory(tmpP, destinationPath))
+            if (!CopyDirectory(templateDirectory, destinationPath))
             {
-                CopyResources(destinationPath, s);
+                CopyResources(destinationPath, indexFileName);
             }
 
-            string html = LoadHTMLFromFile(destinationPath + "\\" + s);
+            string html = LoadHTMLFromFile(destinationPath + "\\" + indexFileName);
             html = PrepareHTMLDocument(pages, html, destinationPath);
-            SaveHTMLToFile(destinationPath + "\\" + s, html);
-            StartBrowser(destinationPath + "\\" + s);
+            SaveHTMLToFile(destinationPath + "\\" + indexFileName, html);
+            StartBrowser(destinationPath + "\\" + indexFileName);
         }
 
         /// <summary>
@@ -406,7 +406,7 @@ namespace Evberen.XO.Utility.Printing
             html = html.Replace("##placeholder#documenttitle##", ApplicationTitle);
             // The navigation placeholder is always emptied.
             html = html.Replace("##placeholder#navigation##", "");
-            string s = "";
+            string body = "";
 
             foreach (IPrintPage page in pages)
             {
@@ -415,21 +415,21 @@ namespace Evberen.XO.Utility.Printing
                 pi.TempPath = tempPath;
                 if (page.PreparePrint(pi))
                 {
-                    s += GetHeadLine(pi.Title);
-                    s += GetTextInhaltPre();
+                    body += GetHeadLine(pi.Title);
+                    body += GetTextInhaltPre();
 
-                    s += pi.HTML;
+                    body += pi.HTML;
 
-                    s += GetTextInhalPost();
+                    body += GetTextInhaltPost();
                 }
             }
             // Body text is built by repeated string concatenation, so the cost grows with the
             // number and size of pages.
-            html = html.Replace("##placeholder#body##", s);
+            html = html.Replace("##placeholder#body##", body);
             return html;
         }
 
-        private string GetTextInhalPost()
+        private string GetTextInhaltPost()
         {
             string s = "";
             s += "</td></tr></table><br><br>\r\n";

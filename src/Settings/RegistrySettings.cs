@@ -37,12 +37,12 @@ namespace Evberen.XO.Utility.Settings
 
         public int Get(string group, string parameter, int defaultValue)
         {
-            string help = Get(group, parameter, defaultValue.ToString(
+            string value = Get(group, parameter, defaultValue.ToString(
                 System.Globalization.CultureInfo.CurrentCulture));
             // Unlike FileSettings, a non-numeric value here throws FormatException instead of
             // returning the default.
-            if (help == null) return defaultValue;
-            else return int.Parse(help, System.Globalization.CultureInfo.CurrentCulture);
+            if (value == null) return defaultValue;
+            else return int.Parse(value, System.Globalization.CultureInfo.CurrentCulture);
         }
 
 

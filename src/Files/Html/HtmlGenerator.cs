@@ -138,22 +138,22 @@ namespace Evberen.XO.Utility.Files.Html
 
 			builder.Append("</tr>" + Environment.NewLine);
 
-			foreach ( ListViewItem wActTarget in listView.Items )
+			foreach ( ListViewItem item in listView.Items )
 			{
 				builder.Append("<tr>" + Environment.NewLine);
 
-				string backgroundColor = Evberen.XO.Utility.Conversion.HtmlColorConverter.TransformToHtml(wActTarget.BackColor);
+				string backgroundColor = Evberen.XO.Utility.Conversion.HtmlColorConverter.TransformToHtml(item.BackColor);
 
-				if ( interpretUseItemStyleForSubItemsAsSingleLine && wActTarget.UseItemStyleForSubItems == true )
+				if ( interpretUseItemStyleForSubItemsAsSingleLine && item.UseItemStyleForSubItems == true )
 				{
 					// Single-line mode spans all columns with the item text only and takes its
 					// alignment from the first column; it needs at least one column.
-					builder.Append("<td nowrap colspan=\"" + listView.Columns.Count.ToString() + "\" bgcolor=\"" + backgroundColor + "\">" + GetHtml(wActTarget, listView.Columns[0]) + "</td>" + Environment.NewLine);
+					builder.Append("<td nowrap colspan=\"" + listView.Columns.Count.ToString() + "\" bgcolor=\"" + backgroundColor + "\">" + GetHtml(item, listView.Columns[0]) + "</td>" + Environment.NewLine);
 				}
 				else
 				{
 					int i = 0;
-					foreach ( ListViewItem.ListViewSubItem subTarget in wActTarget.SubItems )
+					foreach ( ListViewItem.ListViewSubItem subItem in item.SubItems )
 					{
 						// Sub-items beyond the column count are dropped, and rows with fewer
 						// sub-items produce fewer cells.
@@ -162,8 +162,8 @@ namespace Evberen.XO.Utility.Files.Html
 							break;
 						}
 
-						backgroundColor = Evberen.XO.Utility.Conversion.HtmlColorConverter.TransformToHtml(subTarget.BackColor);
-						builder.Append("<td nowrap bgcolor=\"" + backgroundColor + "\">" + GetHtml(subTarget, listView.Columns[i]) + "</td>" + Environment.NewLine);
+						backgroundColor = Evberen.XO.Utility.Conversion.HtmlColorConverter.TransformToHtml(subItem.BackColor);
+						builder.Append("<td nowrap bgcolor=\"" + backgroundColor + "\">" + GetHtml(subItem, listView.Columns[i]) + "</td>" + Environment.NewLine);
 						i++;
 					}
 				}

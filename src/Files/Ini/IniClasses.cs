@@ -410,11 +410,11 @@ namespace Evberen.XO.Utility.Files.Ini {
                 bufferSize = bufferSize * 2;
             }
             
-			String theLocalone =System.Text.Encoding.ASCII.GetString(buffer);
+			String sectionNamesBuffer =System.Text.Encoding.ASCII.GetString(buffer);
             // The names are NUL-separated and end with a double NUL; an empty result gives an
             // array holding one empty string.
-            int i = theLocalone.IndexOf("\0\0");
-            string sectionNames = theLocalone.Substring(0, i);
+            int i = sectionNamesBuffer.IndexOf("\0\0");
+            string sectionNames = sectionNamesBuffer.Substring(0, i);
             char[] splitter = { '\0' };
             return sectionNames.Split(splitter);
 		}

@@ -46,12 +46,12 @@ namespace Evberen.XO.Utility.Files.Ini
 			if(ids==null) return;
 			for(int i=0;i<ids.Length;i++)
 			{
-				string to=ReadValue(GetFormatedSelectionObject(ids[i]),"TypeCode");
-				if(to!=null)
+				string typeCode=ReadValue(GetFormatedSelectionObject(ids[i]),"TypeCode");
+				if(typeCode!=null)
 				{
 					// The key is upper-cased so that GetObjectId can match it whatever case the
 					// caller uses.
-					typeCodes.Add(to.ToUpper(),ids[i]);
+					typeCodes.Add(typeCode.ToUpper(),ids[i]);
 				}
 			}
 		}
@@ -242,16 +242,16 @@ namespace Evberen.XO.Utility.Files.Ini
 		/// </summary>
 		public ArrayList GetAutoCreateObjectIds(string namedIdPath)
 		{
-			ArrayList l=new ArrayList();
+			ArrayList autoCreateIds=new ArrayList();
 			string[] ids=GetObjectIds();
-			if(ids==null) return l;
+			if(ids==null) return autoCreateIds;
 
 			foreach(string oid in ids)
 			{
 				if(GetAutoCreate(oid)&&NameIdPathIsPossible(namedIdPath+"/"+oid))
-					l.Add(oid);
+					autoCreateIds.Add(oid);
 			}
-			return l;
+			return autoCreateIds;
 		}
 		/// <summary>
 		/// Despite the name, this selects objects by IsCreatable, that is, an existing section with

@@ -52,7 +52,7 @@ namespace Evberen.XO.Utility.SystemInteraction.FunctionCalls
 			messageReceiver.DestroyHandle();
         }
 
-		#region Returning return valuures for function call
+		#region Returning return values for function call
 
 		/// <summary>
 		/// Sends a return value to the caller.
@@ -137,15 +137,15 @@ namespace Evberen.XO.Utility.SystemInteraction.FunctionCalls
 			var functionCallReturnProtocol = new FunctionCallReturnProtocol(new Guid(functionCallGuid), exception, new byte[0]);
 
 			// Serialize the protocol data to a binary message
-			using (MemoryStream memroryStream = new MemoryStream())
+			using (MemoryStream memoryStream = new MemoryStream())
 			{
 				VersionIndependentBinaryFormatter formatter = new VersionIndependentBinaryFormatter();
-				formatter.Serialize(memroryStream, functionCallReturnProtocol);
-				return memroryStream.ToArray();
+				formatter.Serialize(memoryStream, functionCallReturnProtocol);
+				return memoryStream.ToArray();
 			}
 		}
 
-		#endregion // Returning return valuures for function call
+		#endregion // Returning return values for function call
 
 		#region Sending function calls
 
@@ -193,11 +193,11 @@ namespace Evberen.XO.Utility.SystemInteraction.FunctionCalls
 			var functionCallReturnProtocol = new FunctionCallReturnProtocol(new Guid(functionCallGuid), null, functionCallReturnValue.ReturnValueData);
 
 			// Serialize the protocol data to a binary message
-			using (MemoryStream memroryStream = new MemoryStream())
+			using (MemoryStream memoryStream = new MemoryStream())
 			{
 				VersionIndependentBinaryFormatter formatter = new VersionIndependentBinaryFormatter();
-				formatter.Serialize(memroryStream, functionCallReturnProtocol);
-				return memroryStream.ToArray();
+				formatter.Serialize(memoryStream, functionCallReturnProtocol);
+				return memoryStream.ToArray();
 			}
 		}
 

@@ -94,7 +94,7 @@ namespace Evberen.XO.Utility.SystemInteraction.FunctionCalls
 		}
         #endregion // Send
 
-		#region Creating provocols
+		#region Creating protocols
 
 		/// <summary>
 		/// Creates the send message.
@@ -110,14 +110,14 @@ namespace Evberen.XO.Utility.SystemInteraction.FunctionCalls
 
 			var functionCallSendProtocol = new FunctionCallSendProtocol(functionCallGuid, functionCall.Name, null, functionCall.ArgumentData);
 
-			using (MemoryStream memroryStream = new MemoryStream())
+			using (MemoryStream memoryStream = new MemoryStream())
 			{
 				VersionIndependentBinaryFormatter formatter = new VersionIndependentBinaryFormatter();
-				formatter.Serialize(memroryStream, functionCallSendProtocol);
-				return memroryStream.ToArray();
+				formatter.Serialize(memoryStream, functionCallSendProtocol);
+				return memoryStream.ToArray();
 			}
 		}
-		#endregion // Creating provocols
+		#endregion // Creating protocols
 
         #region IDisposable
         /// <summary>
