@@ -43,7 +43,6 @@ namespace Evberen.XO.Utility.CommandLine
                 int argumentCount = command.ArgumentNames == null ? 0 : command.ArgumentNames.Length;
                 int firstArgumentCount = firstCommand.ArgumentNames == null ? 0 : firstCommand.ArgumentNames.Length;
                 if (argumentCount > firstArgumentCount)
-
                 {
                     commands.Insert(0, command);
                     return;

@@ -8,8 +8,6 @@ using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
 
-using Evberen.XO.Utility.Printing;
-
 #endregion Using
 
 namespace Evberen.XO.Utility.Printing
@@ -402,7 +400,6 @@ namespace Evberen.XO.Utility.Printing
         /// </summary>
         protected string PrepareHTMLDocument(ArrayList pages, string html, string tempPath)
         {
-            html = html.Replace("##placeholder#documenttitle##", ApplicationTitle);
             html = html.Replace("##placeholder#documenttitle##", ApplicationTitle);
             // The navigation placeholder is always emptied.
             html = html.Replace("##placeholder#navigation##", "");

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization;
-using Evberen.XO.Utility.Uac;
 
 namespace Evberen.XO.Utility.Uac
 {

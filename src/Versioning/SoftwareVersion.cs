@@ -297,7 +297,6 @@ namespace Evberen.XO.Utility.Versioning
         {
             // Goes through the public constructor; every instance already meets its rules, so the
             // copy equals its source.
-
             return new SoftwareVersion(this.Major, this.Minor, this.ServicePack, this.Patch, this.Hotfix, this.ReleaseType, this.ReleaseNumber);
         }
 
@@ -452,7 +451,6 @@ namespace Evberen.XO.Utility.Versioning
             }
 
             // A long digit run that does not fit in an int throws OverflowException.
-
             return int.Parse(match.Groups[index].Value);
         }
 
