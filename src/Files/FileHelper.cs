@@ -29,9 +29,9 @@ namespace Evberen.XO.Utility.Files
 				Directory.CreateDirectory(Dst);
 			}
 
-			String[] Files = Directory.GetFileSystemEntries(Src);
+			String[] entries = Directory.GetFileSystemEntries(Src);
 
-			foreach (String element in Files)
+			foreach (String element in entries)
 			{
 				if (Directory.Exists(element))
 				{
